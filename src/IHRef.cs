@@ -1,0 +1,15 @@
+using System;
+using CALBETO.Visual.Components.CPI.Common;
+using CALBETO.Visual.Components.CPI.Model;
+
+namespace CALBETO.Visual.Components.CPI
+{
+	/// <summary>
+	/// Height reference at level Z.
+	/// </summary>
+	[ModelInterfaces(true)]
+	public interface IHRef : ICpiObject
+	{
+		Double Z { get; set; }
+	}
+}

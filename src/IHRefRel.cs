@@ -1,0 +1,15 @@
+using System;
+using CALBETO.Visual.Components.CPI.Common;
+using CALBETO.Visual.Components.CPI.Model;
+
+namespace CALBETO.Visual.Components.CPI
+{
+	[ModelInterfaces(true)]
+	public interface IHRefRel
+	{
+		String ObjID { get; set; }
+		String HRefU { get; set; }
+		String HRefL { get; set; }
+		Boolean IsValid(ValidationContext context);
+	}
+}

@@ -1,0 +1,17 @@
+using System.Collections.Generic;
+using System;
+using CALBETO.Visual.Components.CPI.Common;
+using CALBETO.Visual.Components.CPI.Model;
+
+namespace CALBETO.Visual.Components.CPI
+{
+	/// <summary>
+	/// Link from a message to a set.
+	/// </summary>
+	[ModelInterfaces(false)]
+	public interface IMsgSet
+	{
+		ISet RefSet { get; set; }
+		Boolean IsValid(ValidationContext context);
+	}
+}

@@ -1,0 +1,16 @@
+using System;
+using CALBETO.Visual.Components.CPI.Common;
+using CALBETO.Visual.Components.CPI.Model;
+
+namespace CALBETO.Visual.Components.CPI
+{
+	/// <summary>
+	/// Text content of a message.
+	/// </summary>
+	[ModelInterfaces(false)]
+	public interface IMsgTxt
+	{
+		string Content { get; set; }
+		Boolean IsValid(ValidationContext context);
+	}
+}

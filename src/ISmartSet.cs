@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+using CALBETO.Visual.Components.CPI.Model;
+
+namespace CALBETO.Visual.Components.CPI
+{
+	/// <summary>
+	/// Set whose members are described by a Rule string.
+	/// </summary>
+	public interface ISmartSet : ISet, ICpiObject
+	{
+		String Rule { get; set; }
+	}
+}

@@ -1,0 +1,9 @@
+namespace CALBETO.Visual.Components.CPI
+{
+    /// <summary>
+    /// Window color properties.
+    /// </summary>
+    public class WindowColorProperties
+    {
+    }
+}
