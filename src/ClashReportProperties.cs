@@ -1,4 +1,3 @@
-using CALBETO.Visual.Components.Base.LanguageServices;
 
 namespace CALBETO.Visual.Components.CPI
 {

@@ -2,7 +2,6 @@ using System;
 using System.Xml.Serialization;
 using CALBETO.Visual.Components.CPI.Xml;
 using CALBETO.Visual.Components.CPI.Common;
-using CALBETO.Visual.Components.CPI.Model;
 
 namespace CALBETO.Visual.Components.CPI
 {

@@ -1,7 +1,6 @@
 using System;
 using CALBETO.Visual.Components.CPI.Common;
 using CALBETO.Visual.Components.CPI.Core;
-using CALBETO.Visual.Components.CPI.Model;
 using System.Xml.Serialization;
 
 namespace CALBETO.Visual.Components.CPI

@@ -1,5 +1,4 @@
 using System;
-using CALBETO.Visual.Components.CPI.Model;
 
 namespace CALBETO.Visual.Components.CPI
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using CALBETO.Visual.Components.CPI.Common;
-using CALBETO.Visual.Components.CPI.Model;
 
 namespace CALBETO.Visual.Components.CPI
 {

@@ -1,6 +1,5 @@
 using System;
 using CALBETO.Visual.Components.CPI.Common;
-using CALBETO.Visual.Components.CPI.Model;
 
 namespace CALBETO.Visual.Components.CPI
 {

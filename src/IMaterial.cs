@@ -1,6 +1,5 @@
 using CALBETO.Visual.Components.CPI.Common;
 using CALBETO.Visual.Components.CPI.Core;
-using CALBETO.Visual.Components.CPI.Model;
 
 namespace CALBETO.Visual.Components.CPI
 {

@@ -1,5 +1,4 @@
 using CALBETO.Visual.Components.CPI.Common;
-using CALBETO.Visual.Components.CPI.Model;
 
 namespace CALBETO.Visual.Components.CPI
 {

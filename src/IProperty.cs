@@ -1,5 +1,4 @@
 using System;
-using CALBETO.Visual.Components.CPI.Model;
 using CALBETO.Visual.Components.CPI.Common;
 
 namespace CALBETO.Visual.Components.CPI

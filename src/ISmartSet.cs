@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using CALBETO.Visual.Components.CPI.Model;
 
 namespace CALBETO.Visual.Components.CPI
 {

@@ -4,20 +4,6 @@ using CALBETO.Visual.Components.CPI.Common;
 namespace CALBETO.Visual.Components.CPI
 {
 	/// <summary>
-	/// Side of the object to which a working space is attached.
-	/// </summary>
-	public enum EWorkingSpaceType
-	{
-		Ceiling,
-		Floor,
-		Rear,
-		Front,
-		Left,
-		Right,
-		Custom
-	}
-
-	/// <summary>
 	/// Working space with an extent and a rotation, attached to a parent object.
 	/// </summary>
 	public interface IWorkingSpace

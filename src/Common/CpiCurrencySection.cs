@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CALBETO.Visual.Components.Base.LanguageServices;
 
 namespace CALBETO.Visual.Components.CPI.Common
 {

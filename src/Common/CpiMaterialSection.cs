@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using CALBETO.Visual.Components.Base.LanguageServices;
 
 namespace CALBETO.Visual.Components.CPI.Common
 {

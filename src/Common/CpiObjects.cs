@@ -1,5 +1,4 @@
 using CALBETO.Visual.Components.Localization;
-using CALBETO.Visual.Components.CPI.Unit;
 
 namespace CALBETO.Visual.Components.CPI.Common
 {

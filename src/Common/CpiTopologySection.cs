@@ -1,4 +1,3 @@
-using CALBETO.Visual.Components.CPI.Localization;
 using CALBETO.Visual.Components.CPI.Xml;
 using System;
 using System.Collections.Generic;

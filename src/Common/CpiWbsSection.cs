@@ -1,5 +1,4 @@
 using CALBETO.Visual.Components.CPI.Common;
-using CALBETO.Visual.Components.CPI.Localization;
 using CALBETO.Visual.Components.CPI.Xml;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 namespace CALBETO.Visual.Components.CPI.Common
 {
-	public class CpiWorkingSpaceSection : CpiSection, CPI.Common.ICpiWorkingSpaceSection
+	public class CpiWorkingSpaceSection : CpiSection, ICpiWorkingSpaceSection
 	{
 		public System.Collections.Generic.IEnumerable<IWorkingSpace> WorkingSpaces
 		{
@@ -14,7 +14,7 @@ namespace CALBETO.Visual.Components.CPI.Common
 
 		List<IWorkingSpace> _workingSpaceList = new List<IWorkingSpace>();
 
-		public void AddWorkingSpace(CPI.Common.IWorkingSpace ws)
+		public void AddWorkingSpace(IWorkingSpace ws)
 		{
 			_workingSpaceList.Add(ws);
 		}
@@ -22,9 +22,9 @@ namespace CALBETO.Visual.Components.CPI.Common
 		/// <summary>
 		/// Returns the first match, or null when none has that id.
 		/// </summary>
-		public CPI.Common.IWorkingSpace FindWorkingSpaceToObject(string refId)
+		public IWorkingSpace FindWorkingSpaceToObject(string refId)
 		{
-			foreach (CPI.Common.IWorkingSpace ws in _workingSpaceList)
+			foreach (IWorkingSpace ws in _workingSpaceList)
 			{
 				if (ws.WorkingSpaceObjectID == refId)
 					return ws;
@@ -32,7 +32,7 @@ namespace CALBETO.Visual.Components.CPI.Common
 			return null;
 		}
 
-		public void RemoveWorkingSpace(CPI.Common.IWorkingSpace ws)
+		public void RemoveWorkingSpace(IWorkingSpace ws)
 		{
 			_workingSpaceList.Remove(ws);
 		}

@@ -1248,7 +1248,7 @@ namespace CALBETO.Visual.Components.CPI.Common
 		private string GetPolygonDescription(IPolygon p, Dictionary<IVertex, int> vertexMap)
 		{
 			StringBuilder builder = new StringBuilder();
-			if (p.Type != PolyType.polytypeFace)
+			if (p.Type != EPolylineType.Unknown)
 			{
 				builder.Append("type=\"");
 				builder.Append(p.Type);

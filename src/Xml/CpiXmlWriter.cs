@@ -1,5 +1,4 @@
 using CALBETO.Visual.Components.CPI.Common;
-using CALBETO.Visual.Components.CPI.XmlBS;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -1018,7 +1017,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
         private void MapContainerIDs(IContainer container)
         {
             // check, if empty
-            if (Common.Common.CountObjects(container) == 0 || Filter.IsIdExcluded(container.ID))
+            if (CPI.Common.Common.CountObjects(container) == 0 || Filter.IsIdExcluded(container.ID))
             {
                 return;
             }
@@ -1182,7 +1181,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
             {
                 myXmlWriter.WriteAttributeString("refID", LocalID(activity.RefID));
             }
-            if (activity.VisType != EActivityVisType.None)
+            if (activity.VisType != EVisualisationType.Construct)
             {
                 myXmlWriter.WriteAttributeString("visType", activity.VisType.ToString());
             }
@@ -1408,7 +1407,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
             {
                 state = CalculationState.Pending;
             }
-            if (state != CalculationState.OK)
+            if (state != CalculationState.Pending)
             {
                 myXmlWriter.WriteAttributeString("state", state.ToString());
             }
@@ -1455,7 +1454,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
             {
                 myXmlWriter.WriteAttributeString("name", clash.Name);
             }
-            if (clash.ClashState != EClashState.NoIssue)
+            if (clash.ClashState != EClashState.New)
             {
                 myXmlWriter.WriteAttributeString("cs", clash.ClashState.ToString());
             }
@@ -1531,7 +1530,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
             {
                 myXmlWriter.WriteAttribute("prio", group.Priority);
             }
-            if (group.ReviewState != EClashReviewState.Pending)
+            if (group.ReviewState != EReviewState.Default)
             {
                 myXmlWriter.WriteAttributeString("rs", group.ReviewState.ToString());
             }
@@ -2292,7 +2291,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
         }
 
         #region Private Methods
-        private void WriteTextureCoords(Dictionary<IVertex, Common.TextureCoordinates> coordList, List<IVertex> vertices, XmlTextWriter xmlWriter)
+        private void WriteTextureCoords(Dictionary<IVertex, TextureCoordinates> coordList, List<IVertex> vertices, XmlTextWriter xmlWriter)
         {
             if (coordList == null || coordList.Count() == 0 || vertices.Count == 0)
             {
@@ -2391,7 +2390,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
                 polygonPoits = GetPolygonPointIndex(po, points);
 
                 myXmlWriter.WriteStartElement("pl");
-                if (po.Type != EPolygonType.NONE)
+                if (po.Type != EPolylineType.Unknown)
                 {
                     myXmlWriter.WriteAttributeString("type", po.Type.ToString());
                 }
@@ -2424,7 +2423,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
             foreach (IFace iFace in faces)
             {
                 myXmlWriter.WriteStartElement("face");
-                if (iFace.Shape != Shape3D.NONE)
+                if (iFace.Shape != EFaceShape.Unknown)
                 {
                     myXmlWriter.WriteAttributeString("shape", iFace.Shape.ToString());
                 }
@@ -3084,7 +3083,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
                 {
                     myXmlWriter.WriteAttribute("digits", cUnit.Digits);
                 }
-                if (cUnit.DigitsMode != EDigitsMode.NONE)
+                if (cUnit.DigitsMode != EDigitsMode.DECIMAL)
                 {
                     myXmlWriter.WriteAttributeString("digitsMode", cUnit.DigitsMode.ToString().ToLower());
                 }

@@ -349,7 +349,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
         /// <param name="filter">Filter which contains the include or exclude section.</param>
         /// <param name="section">A section which should be checked.</param>
         /// <param name="subSection">A subsection which should be checked.</param>
-        public static bool IsSectionIncluded(ModelFilter filter, Type section, Type subSection)
+        public static bool IsSectionIncluded(ModelFilter filter, Type section, Type subSection = null)
         {
             // A null filter means no filtering, so everything is included.
             if (filter == null)
@@ -674,7 +674,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
         /// <param name="id">The id.</param>
         /// <param name="section">The section.</param>
         /// <param name="subSection">The sub section.</param>
-        public bool IsIdExcludedFromSection(string id, Type section, Type subSection)
+        public bool IsIdExcludedFromSection(string id, Type section, Type subSection = null)
         {
             return !IsIdIncludedForSection(id, section, subSection);
         }
