@@ -6,7 +6,7 @@ namespace CALBETO.Visual.Components.Localization.Properties
     internal static class Resources
     {
         /// <summary> {0} file, {1} version found, {2} highest version read. </summary>
-        internal const string Components_ERR_CpiVersionCheck = "The file '{0}' has the CPI version {1}; versions up to {2} can be read.";
+        internal const string Components_ERR_CpiVersionCheck = "The file '{0}' has version {1}; versions up to {2} can be read.";
         /// <summary> {0} file, {1} start time. </summary>
         internal const string Components_TXT_ReadingFile = "Reading file '{0}' at {1}";
         /// <summary> {0} end time, {1} elapsed time. </summary>

@@ -571,7 +571,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
             double? iVersion = CpiXmlConvert.ToDouble("1.4");
 			if (cVersion > iVersion && cVersion.HasValue && iVersion.HasValue)
 			{
-				throw new Exception(string.Format(CALBETO.Visual.Components.Localization.Properties.Resources.Components_ERR_CpiVersionCheck, _cpiFileName, _theFileContext.CPIVersion, "1.4"));
+				throw new Exception(string.Format(CALBETO.Visual.Components.Localization.Properties.Resources.Components_ERR_CpiVersionCheck, _cpiFileName, currentVersion, "1.4"));
 			}
 		}
 
@@ -588,7 +588,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
                 double? iVersion = CpiXmlConvert.ToDouble("1.5");
                 if (cVersion > iVersion && cVersion.HasValue && iVersion.HasValue)
                 {
-                    throw new Exception(string.Format(CALBETO.Visual.Components.Localization.Properties.Resources.Components_ERR_CpiVersionCheck, _cpiFileName, _theFileContext.CPIVersion, "1.4"));
+                    throw new Exception(string.Format(CALBETO.Visual.Components.Localization.Properties.Resources.Components_ERR_CpiVersionCheck, _cpiFileName, currentVersion, "1.5"));
                 }
             }
             else
@@ -657,7 +657,8 @@ namespace CALBETO.Visual.Components.CPI.Xml
 				// model sections
 				case "objectSection":
                     // The unit is pushed before the filter decides, so the pop in CloseElement
-                    // always has a matching entry, even for a skipped section. The ID slot holds
+                    // always has a matching entry, even for a skipped section: Skip consumes the
+                    // end tag, so the section is marked as implicitly closed. The ID slot holds
                     // the fixed marker "objectSection".
                     PushUnit(xmlReader.GetAttribute("unit"), "objectSection");
 					if (ModelFilter.IsSectionIncluded(Filter, xmlReader.Name))
@@ -666,6 +667,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 					}
 					else
 					{
+						_implicitlyClosedElement = xmlReader.Name;
 						xmlReader.Skip();
 					}
 					break;
@@ -1057,10 +1059,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
             ClashReportProperties properties = new ClashReportProperties();
             properties.ExternalId = GetExternalID(xmlReader.GetAttribute("ID"));
             properties.Name = xmlReader.GetAttribute("name");
-            // ReadOuterXml moves past the report's end tag. The flag tells the main loop and
-            // CloseElement not to expect that end tag again.
-            _implicitlyClosedElement = xmlReader.Name;
-            properties.ClashRunXmlData = xmlReader.ReadOuterXml();
+            properties.ClashRunXmlData = ReadOuterXml(xmlReader);
 
             return CreateClashReport(properties);
         }
@@ -1203,8 +1202,8 @@ namespace CALBETO.Visual.Components.CPI.Xml
 			properties.Desc = xmlReader.GetAttribute("desc");
 			properties.ItemID = GetExternalID(xmlReader.GetAttribute("refID"));
 			// The whole itemData element, with its children, is handed over as raw XML, and the
-			// reader moves past its end.
-			properties.ItemDataFragment = xmlReader.ReadOuterXml();
+			// reader ends on its end tag.
+			properties.ItemDataFragment = ReadOuterXml(xmlReader);
 			return CreateItemData(properties);
 		}
 
@@ -1279,7 +1278,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 
             // The material is read once as raw XML and then queried with XPath, so tex, trans and
             // the color children can be looked up in any order.
-            matData = xmlReader.ReadOuterXml();
+            matData = ReadOuterXml(xmlReader);
 
             XPathDocument doc = new XPathDocument(new StringReader(matData));
             XPathNavigator nav = doc.CreateNavigator();
@@ -1290,8 +1289,9 @@ namespace CALBETO.Visual.Components.CPI.Xml
             {
                 properties.TextureFileName = iter.Current.GetAttribute("file", "");
                 // Only the file name of the texture is kept, and it is placed next to the CPI
-                // file. For example, "C:\a\b\wood.png" in "D:\m\x.cpix" becomes "D:\m\wood.png".
-                properties.TextureFileName = System.IO.Path.GetDirectoryName(_cpiFileName) + @"\" + System.IO.Path.GetFileName(properties.TextureFileName);
+                // file. For example, "C:\a\b\wood.png" in "/data/m/x.cpixml" becomes "/data/m/wood.png";
+                // either separator ends the directory part of the texture path.
+                properties.TextureFileName = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(_cpiFileName), System.IO.Path.GetFileName(properties.TextureFileName.Replace('\\', '/')));
             }
 
             iter = nav.Select("trans");
@@ -1314,9 +1314,6 @@ namespace CALBETO.Visual.Components.CPI.Xml
             properties.Diffuse = ConvertRGBToString(nav, "diff", "");
             properties.Specular = ConvertRGBToString(nav, "spec", "");
             properties.Ambient = ConvertRGBToString(nav, "amb", "");
-
-			// ReadOuterXml has already consumed the material's end tag.
-			_implicitlyClosedElement = "material";
 
             // _currentSection == MaterialSection
             CreateMaterial(properties, _currentSection);
@@ -1756,7 +1753,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 			bool res = ReadCpiProperties(reader, _currentSection, null);
 
 			// make sure, that the properties are sorted by objID to support fast lookup
-			if (_currentSection.PropertySection != null)
+			if (_currentSection != null && _currentSection.PropertySection != null)
 			{
 				_currentSection.PropertySection.SortPropertiesByObjID();
 			}
@@ -1819,7 +1816,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 			// Normalizing must come before the conversion, because ConvertPropertyValueToObject
 			// compares the data type against exact spellings.
 			dataType = GetNormalizedDataType(dataType);
-			object value = ConvertPropertyValueToObject(valueString, dataType);
+			object value = ConvertPropertyValueToObject(valueString, ref dataType);
 			CpiPropertyProperties properties = new CpiPropertyProperties(name, dataType, value, unit);
 
 			if (ContentUpgrade != null)
@@ -2318,7 +2315,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 			{
 				properties.Current = (bool)current;
 			}
-			properties.ViewData = xmlReader.ReadOuterXml();
+			properties.ViewData = ReadOuterXml(xmlReader);
 			return CreateView(properties);
 		}
 
@@ -2340,7 +2337,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 			{
 				properties.Type = (EVisualisationType)Enum.Parse(typeof(EVisualisationType), typeString);
 			}
-			properties.visStateData = xmlReader.ReadOuterXml();
+			properties.visStateData = ReadOuterXml(xmlReader);
 			return CreateVisualisationType(properties);
 		}
 
@@ -2348,7 +2345,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 		{
 			VisualisationOptionsProperties properties = new VisualisationOptionsProperties();
 			properties.Name = xmlReader.GetAttribute("name");
-			properties.VisualisationData = xmlReader.ReadOuterXml();
+			properties.VisualisationData = ReadOuterXml(xmlReader);
 			CreateVisualisationOptions(properties);
 			return true;
 		}
@@ -2389,7 +2386,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 				return false;
 			}
 			prop.Name = xmlReader.GetAttribute("name");
-			prop.Data = xmlReader.ReadOuterXml();
+			prop.Data = ReadOuterXml(xmlReader);
 
 			// ReadOuterXml returns a string, so the null test is never true and the hook decides
 			// the result. A wbs without an ID returns false and is not created.
@@ -2437,7 +2434,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 			{
 				properties.VtID = GetExternalID(xmlReader.GetAttribute("vtID"));
 			}
-			properties.Data = xmlReader.ReadOuterXml();
+			properties.Data = ReadOuterXml(xmlReader);
 
 			return CreateSim4DAct2Qto(properties);
 		}
@@ -2471,7 +2468,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 
         /// <summary>
         /// Reads the group's children with the outer reader, recursing for nested groups, until its
-        /// own end tag. Because the group is not empty, the reader moves past the group's start. A
+        /// own end tag. An empty group has no children and no end tag, so it ends at its start. A
         /// null group, or a factor without an ID, returns false.
         /// </summary>
         private bool ReadPerformanceSectionPerfactorGroup(XmlReader xmlReader, IPerformanceFactorGroup parentGrp)
@@ -2492,6 +2489,10 @@ namespace CALBETO.Visual.Components.CPI.Xml
 
 			if (theGroup != null)
 			{
+				if (xmlReader.IsEmptyElement)
+				{
+					return true;
+				}
 				while (xmlReader.Read())
 				{
 					if (xmlReader.IsStartElement())
@@ -2510,7 +2511,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 							pfProperties.Name = xmlReader.GetAttribute("name");
 							pfProperties.Desc = xmlReader.GetAttribute("desc");
 							pfProperties.Unit = xmlReader.GetAttribute("unit");
-							pfProperties.Data = xmlReader.ReadOuterXml();
+							pfProperties.Data = ReadOuterXml(xmlReader);
 
 							// A failing hook stops the rest of this group.
 							if (!CreatePerformanceFactorForGroup(pfProperties, theGroup))
@@ -2547,7 +2548,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 			properties.Name = xmlReader.GetAttribute("name");
 			properties.Desc = xmlReader.GetAttribute("desc");
 			properties.Unit = xmlReader.GetAttribute("unit");
-			properties.Data = xmlReader.ReadOuterXml();
+			properties.Data = ReadOuterXml(xmlReader);
 
 			// An empty payload counts as success and the hook is not called.
 			return string.IsNullOrEmpty(properties.Data) || CreatePerformanceFactor(properties);
@@ -2606,7 +2607,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
                 // Uses the XML duration format, for example "PT8H" is eight hours.
                 properties.Duration = System.Xml.XmlConvert.ToTimeSpan(duration);
 			}
-			properties.Data = xmlReader.ReadOuterXml();
+			properties.Data = ReadOuterXml(xmlReader);
 			if (!CreateActivitySectionSchedule(properties))
 			{
 				return false;
@@ -2650,7 +2651,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
         private bool ReadLevelDef(XmlReader reader)
         {
             LevelDefProperties properties = new LevelDefProperties();
-            properties.xmlData = reader.ReadOuterXml();
+            properties.xmlData = ReadOuterXml(reader);
 
             return CreateLevelDef(properties);
         }
@@ -2680,7 +2681,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
             // The type attribute is required and must name an EMsgInfoType value, otherwise
             // Enum.Parse throws.
             properties.Type = (EMsgInfoType)Enum.Parse(typeof(EMsgInfoType), reader.GetAttribute("type"));
-            properties.xmlData = reader.ReadOuterXml();
+            properties.xmlData = ReadOuterXml(reader);
 
             return CreateMsgInfo(properties, _currentMsgGroup);
         }
@@ -2947,7 +2948,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 			return dataType;
 		}
 
-		private object ConvertPropertyValueToObject(string valueAsString, string dataType)
+		private object ConvertPropertyValueToObject(string valueAsString, ref string dataType)
 		{
 			object val = null;
 			switch (dataType)

@@ -502,8 +502,8 @@ namespace CALBETO.Visual.Components.CPI.Xml
             _containerDict.Clear();
             _localID.Clear();
 
-            // When this returns early, _containerDict stays empty. WriteContainer writes only
-            // containers recorded there, so no container elements are written in that mode.
+            // When this returns early, _containerDict stays empty. WriteContainer then writes
+            // every container that the filter does not exclude, as the model stands.
             if (!DoIDMapping)
             {
                 return;
@@ -1895,7 +1895,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
                 WriteSection(section.MaterialSection, myXmlWriter);
             }
 
-            if (Filter.IsSectionIncluded(typeof(ICpiObjectSection), typeof(ICpiObjectSection)))
+            if (Filter.IsSectionIncluded(typeof(ICpiObjectSection), typeof(IRootContainer)))
             {
                 foreach (IRootContainer rootContainer in section.RootContainers)
                 {
@@ -2060,12 +2060,12 @@ namespace CALBETO.Visual.Components.CPI.Xml
         }
 
         /// <summary>
-        /// Only containers recorded by MapContainerIDs are written. These are the non-empty
-        /// containers that are not excluded, so this check and the mapping pass must agree.
+        /// With ID mapping, only containers recorded by MapContainerIDs are written. These are the
+        /// non-empty containers that are not excluded, so this check and the mapping pass must agree.
         /// </summary>
         private void WriteContainer(IContainer cpiContainer, XmlTextWriter myXmlWriter, string unit)
         {
-            if (!_containerDict.Contains(cpiContainer))
+            if (DoIDMapping && !_containerDict.Contains(cpiContainer))
                 return;
             if (Filter.IsIdExcludedFromSection(cpiContainer.ID, typeof(ICpiObjectSection)))
                 return;
