@@ -88,6 +88,51 @@ namespace CALBETO.Visual.Components.CPI.Tests
         public void RemoveRerfFactorGroup(IPerformanceFactorGroup perfFactorGroup) { }
     }
 
+    public class MsgGrp : Entity, IMsgGrp
+    {
+        private readonly List<IMsgInfo> _infos = new List<IMsgInfo>();
+
+        public MsgGrp(string id, string name, params IMsgInfo[] infos) : base(id, name) { _infos.AddRange(infos); }
+
+        public string Description { get; set; }
+        public IEnumerable<IMsgInfo> MsgInfos { get { return _infos; } }
+        public void AddMsgInfo(IMsgInfo msgInfo) { _infos.Add(msgInfo); }
+        public void RemoveInfo(IMsgInfo msgInfo) { _infos.Remove(msgInfo); }
+        public IMsgInfo FindMsgInfo(EMsgInfoType type, string module) { return _infos.FirstOrDefault(i => i.Type == type && i.Module == module); }
+    }
+
+    /// <summary> A message info with one text, whose message sets refer to the sets given. </summary>
+    public class MsgInfo : IMsgInfo, IMsgTxt
+    {
+        private readonly List<IMsgSet> _sets = new List<IMsgSet>();
+
+        public MsgInfo(string text, params ISet[] sets)
+        {
+            Content = text;
+            Module = "checker";
+            _sets.AddRange(sets.Select(set => (IMsgSet)new MsgSet { RefSet = set }));
+        }
+
+        public string Content { get; set; }
+        public string Module { get; set; }
+        public EMsgInfoType Type { get; set; }
+        public ILevel RefLevel { get; set; }
+        public DateTime? TimeStamp { get; set; }
+        public IEnumerable<IMsgTxt> MsgTxts { get { return new IMsgTxt[] { this }; } }
+        public IEnumerable<IMsgSet> MsgSets { get { return _sets; } }
+        public void AddMsgTxt(IMsgTxt msgTxt) { }
+        public void RemoveMsgTxt(IMsgTxt msgTxt) { }
+        public void AddMsgSet(IMsgSet msgSet) { _sets.Add(msgSet); }
+        public void RemoveMsgSet(IMsgSet msgSet) { _sets.Remove(msgSet); }
+        public bool IsValid(ValidationContext context) { return true; }
+    }
+
+    public class MsgSet : IMsgSet
+    {
+        public ISet RefSet { get; set; }
+        public bool IsValid(ValidationContext context) { return true; }
+    }
+
     public class Project : ICpiProject
     {
         public string ApplicationName { get; set; }

@@ -251,12 +251,12 @@ namespace CALBETO.Visual.Components.CPI.Common
 			{
 				logFileName = "diff";
 			}
-			this._logFile = logFilePath + "\\" + logFileName + ".csv";
+			this._logFile = Path.Combine(logFilePath, logFileName + ".csv");
 		}
 		public ModelComparer(string logFilePath)
 		{
 			string logFileName = "diff";
-			this._logFile = logFilePath + "\\" + logFileName + ".csv";
+			this._logFile = Path.Combine(logFilePath, logFileName + ".csv");
 		}
 
 
@@ -2800,7 +2800,7 @@ namespace CALBETO.Visual.Components.CPI.Common
 							// from this set.
 							iMissing.Add(ifp);
 						}
-						CompareMsgSets(i2.MsgSets, ifp.MsgSets, msgGrpID, true);
+						CompareMsgSets(ifp.MsgSets, i2.MsgSets, msgGrpID, true);
 					}
 					else
 					{
@@ -3216,7 +3216,7 @@ namespace CALBETO.Visual.Components.CPI.Common
 			foreach (ISet s in sets)
 			{
 				bool isEqual = false;
-				if (CompareSet(set, s, true, true, out isEqual))
+				if (CompareSet(set, s, false, true, out isEqual))
 				{
 					if (isEqual)
 					{

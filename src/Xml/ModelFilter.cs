@@ -261,14 +261,14 @@ namespace CALBETO.Visual.Components.CPI.Xml
         {
             // section must not be null here; ToString would throw.
             string subSectionSearch = section.ToString();
+            // The subsection name is appended on every call, so each excluded subsection gets a
+            // joined key of its own.
+            if (subSection != null)
+            {
+                subSectionSearch += subSection.ToString();
+            }
             if (Sections == null)
             {
-                // The subsection name is appended only when this call creates the filter, so later
-                // calls insert under the plain section name instead of the joined key.
-                if (subSection != null)
-                {
-                    subSectionSearch += subSection.ToString();
-                }
                 Sections = new SectionFilter(EFilterMode.Exclude);
             }
             if (Sections.Mode == EFilterMode.Include)
@@ -652,7 +652,9 @@ namespace CALBETO.Visual.Components.CPI.Xml
                     return match;
                 }
             }
-            if(Sections != null)
+            // An Exclude-mode section filter leaves sections out, not ids, so only an Include-mode
+            // one decides here.
+            if(Sections != null && Sections.Mode == EFilterMode.Include)
             {
                 return Sections.IsIdIncluded(id);
             }
