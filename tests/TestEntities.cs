@@ -133,6 +133,28 @@ namespace CALBETO.Visual.Components.CPI.Tests
         public bool IsValid(ValidationContext context) { return true; }
     }
 
+    public class Unit : IUnit
+    {
+        public Unit(string name, string baseUnit, double convFactor, int dim)
+        {
+            Name = name;
+            BaseUnit = baseUnit;
+            ConvFactor = convFactor;
+            Dim = dim;
+        }
+
+        public string BaseUnit { get; set; }
+        public int Dim { get; set; }
+        public double ConvFactor { get; set; }
+        public string Description { get; set; }
+        public string Name { get; set; }
+        public ERoundMode RoundMode { get; set; }
+        public EDigitsMode DigitsMode { get; set; }
+        public byte Digits { get; set; }
+        public string LinearBaseUnit { get; set; }
+        public bool IsValid(ValidationContext context) { return true; }
+    }
+
     public class Project : ICpiProject
     {
         public string ApplicationName { get; set; }

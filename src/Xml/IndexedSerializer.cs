@@ -271,7 +271,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
         /// <summary>
         /// Adds an entry to a section, creating the section header on first use. With fixed line
         /// length, an existing id is overwritten in place; otherwise it is left unchanged. An entry
-        /// is written at its own offset plus the section's offset.
+        /// is written at its own offset, which is a position in the whole data file.
         /// </summary>
         public EError SerializeEntry(string id, string section, string entry)
         {
@@ -338,10 +338,9 @@ namespace CALBETO.Visual.Components.CPI.Xml
                             // neuer Eintrag, am Ende anhängen
                             Int64 offset = FileIdx.AddIndex(id, section, bytes.LongLength);
 
-                            // AddIndex returns an offset within the list of all entries, and the
-                            // section offset is added to it. The write position and the read
-                            // position in DeserializeEntry must use the same sum.
-                            _dataFileStream.Seek(offset + sectionOfset, SeekOrigin.Begin);
+                            // AddIndex returns the position in the whole data file, after the last
+                            // entry of any section. DeserializeEntry reads at the same position.
+                            _dataFileStream.Seek(offset, SeekOrigin.Begin);
 
                             _dataFileStream.Write(bytes, 0, bytes.Length);
 
@@ -356,7 +355,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
                                 {
                                     throw new Exception(Localization.Properties.Resources.Components_TXT_MaxBufferSizeExceeded);
                                 }
-                                _dataFileStream.Seek(indexData.Offset + sectionOfset, SeekOrigin.Begin);
+                                _dataFileStream.Seek(indexData.Offset, SeekOrigin.Begin);
 
                                 _dataFileStream.Write(bytes, 0, bytes.Length);
 
@@ -455,7 +454,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
                             // neuer Eintrag, am Ende anhängen
                             Int64 offset = FileIdx.AddIndex(id, section, bytes.LongLength);
 
-                            _dataFileStream.Seek(offset + sectionOfset, SeekOrigin.Begin);
+                            _dataFileStream.Seek(offset, SeekOrigin.Begin);
 
                             _dataFileStream.Write(bytes, 0, bytes.Length);
 
@@ -470,7 +469,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
                                 {
                                     throw new Exception(Localization.Properties.Resources.Components_TXT_MaxBufferSizeExceeded);
                                 }
-                                _dataFileStream.Seek(indexData.Offset + sectionOfset, SeekOrigin.Begin);
+                                _dataFileStream.Seek(indexData.Offset, SeekOrigin.Begin);
 
                                 _dataFileStream.Write(bytes, 0, bytes.Length);
 
@@ -558,7 +557,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
                         // again by GetString.
                         byte[] bytes = new byte[indexData.Length];
 
-                        fs.Seek(indexData.Offset + indexDataSection.Offset, SeekOrigin.Begin);
+                        fs.Seek(indexData.Offset, SeekOrigin.Begin);
                         fs.Read(bytes, 0, bytes.Length);
 
                         entry = GetString(bytes);
