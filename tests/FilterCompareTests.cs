@@ -80,7 +80,7 @@ namespace CALBETO.Visual.Components.CPI.Tests
             Assert.Contains("Steel", log);
             Assert.Contains(">> missing in model 2 <<\tmaterial\tID\tmat-wood", log);
         }
-    
+
         [Fact]
         public void SetsInAnotherOrderAreRelatedByContent()
         {
@@ -113,5 +113,5 @@ namespace CALBETO.Visual.Components.CPI.Tests
             Assert.Contains(">> missing in model 1 <<\tmsgGrp\tID\tgrp\tmsgSet ID\tset-beams", log);
             Assert.DoesNotContain(">> missing in model 2 <<", log);
         }
-}
+    }
 }

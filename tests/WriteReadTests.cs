@@ -123,6 +123,17 @@ namespace CALBETO.Visual.Components.CPI.Tests
         }
 
         [Fact]
+        public void SectionSkippedInACompactFileKeepsTheNextSection()
+        {
+            string compact = FileWith("compact.cpixml", Compact(WriteSample()).Replace("<objectSection", "<performanceFactorSection version=\"1.4\"><perfFactorGroup ID=\"g1\" name=\"Walls\" /></performanceFactorSection><objectSection")
+                .Replace("</content>", "<section name=\"performanceFactorSection\" /></content>"));
+            var filter = new ModelFilter();
+            filter.ExcludeSection(typeof(ICpiPerformanceFactorSection), null);
+
+            Assert.Equal(Print(compact), Print(compact, filter));
+        }
+
+        [Fact]
         public void UnconvertibleValueArrivesAsString()
         {
             string file = WriteSample();
@@ -190,7 +201,7 @@ namespace CALBETO.Visual.Components.CPI.Tests
             Assert.Contains("version 1.5; versions up to 1.4", objectError.Message);
             Assert.Contains("version 1.6; versions up to 1.5", workingSpaceError.Message);
         }
-    
+
         [Fact]
         public void BuildingStructureIsWrittenWithTypesItemsAndSets()
         {
@@ -289,5 +300,5 @@ namespace CALBETO.Visual.Components.CPI.Tests
                 return new PerfGroup(prop.ID, prop.Name);
             }
         }
-}
+    }
 }

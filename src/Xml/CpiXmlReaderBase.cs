@@ -678,6 +678,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 					}
 					else
 					{
+						_implicitlyClosedElement = xmlReader.Name;
 						xmlReader.Skip();
 					}
 					break;
@@ -688,6 +689,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
                     }
                     else
                     {
+                        _implicitlyClosedElement = xmlReader.Name;
                         xmlReader.Skip();
                     }
                     break;
@@ -698,6 +700,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
                     }
                     else
                     {
+                        _implicitlyClosedElement = xmlReader.Name;
                         xmlReader.Skip();
                     }
                     break;
@@ -708,6 +711,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
                     }
                     else
                     {
+                        _implicitlyClosedElement = xmlReader.Name;
                         xmlReader.Skip();
                     }
                     break;
@@ -718,6 +722,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 					}
 					else
 					{
+						_implicitlyClosedElement = xmlReader.Name;
 						xmlReader.Skip();
 					}
 					break;
@@ -728,6 +733,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 					}
 					else
 					{
+						_implicitlyClosedElement = xmlReader.Name;
 						xmlReader.Skip();
 					}
 					break;
@@ -738,6 +744,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 					}
 					else
 					{
+						_implicitlyClosedElement = xmlReader.Name;
 						xmlReader.Skip();
 					}
 					break;
@@ -748,6 +755,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 					}
 					else
 					{
+						_implicitlyClosedElement = xmlReader.Name;
 						xmlReader.Skip();
 					}
 					break;
@@ -758,6 +766,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 					}
 					else
 					{
+						_implicitlyClosedElement = xmlReader.Name;
 						xmlReader.Skip();
 					}
 					break;
@@ -768,6 +777,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 					}
 					else
 					{
+						_implicitlyClosedElement = xmlReader.Name;
 						xmlReader.Skip();
 					}
 					break;
@@ -778,6 +788,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 					}
 					else
 					{
+						_implicitlyClosedElement = xmlReader.Name;
 						xmlReader.Skip();
 					}
 					break;
@@ -788,6 +799,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 					}
 					else
 					{
+						_implicitlyClosedElement = xmlReader.Name;
 						xmlReader.Skip();
 					}
 					break;
@@ -798,6 +810,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 					}
 					else
 					{
+						_implicitlyClosedElement = xmlReader.Name;
 						xmlReader.Skip();
 					}
 					break;
@@ -810,6 +823,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 					}
 					else
 					{
+						_implicitlyClosedElement = xmlReader.Name;
 						xmlReader.Skip();
 					}
 					break;
