@@ -50,15 +50,17 @@ namespace CALBETO.Visual.Components.CPI.Tests
             writer.StartDataAccess();
             writer.SerializeEntry("a", "first", "alpha");
             writer.SerializeEntry("b", "second", "bravo");
+            writer.SerializeEntry("b", "first", "beta");
             writer.SerializeEntry("d", "second", new Dictionary<string, string> { { "x", "one" }, { "y", "two" } });
             writer.SerializeEntry("c", "third", "charlie");
             writer.EndDataAccess();
 
-            var reader = new IndexedSerializer(index, data) { KeepDataFileOpen = false };
+            var reader = new IndexedSerializer(index, data);
             reader.StartDataAccess();
-            string a, b, c, d, missing;
+            string a, b, beta, c, d, missing;
             reader.DeserializeEntry("a", "first", out a);
             reader.DeserializeEntry("b", "second", out b);
+            reader.DeserializeEntry("b", "first", out beta);
             reader.DeserializeEntry("c", "third", out c);
             reader.DeserializeEntry("d", "second", out d);
             var idError = reader.DeserializeEntry("z", "first", out missing);
@@ -67,6 +69,7 @@ namespace CALBETO.Visual.Components.CPI.Tests
 
             Assert.Equal("alpha", a);
             Assert.Equal("bravo", b);
+            Assert.Equal("beta", beta);
             Assert.Equal("charlie", c);
             Assert.Equal("<idx n=\"x\"l=\"3\"o=\"0\"n=\"y\"l=\"3\"o=\"3\"/>onetwo", d);
             Assert.Equal(IndexedSerializer.EError.IdMissingInIndex, idError);

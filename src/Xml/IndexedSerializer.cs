@@ -51,9 +51,9 @@ namespace CALBETO.Visual.Components.CPI.Xml
         }
 
         /// <summary>
-        /// Holds one index in two forms: IndexList in file order and IndexMap grouped by section. A
-        /// section's own dictionary also contains the section header under its own name, and that
-        /// header supplies the section's base offset.
+        /// Holds one index in two forms: IndexList, where each section header is followed by that
+        /// section's entries, and IndexMap grouped by section. A section's own dictionary also
+        /// contains the section header under its own name.
         /// </summary>
         public class FileIndex
         {
@@ -72,9 +72,10 @@ namespace CALBETO.Visual.Components.CPI.Xml
             }
 
             /// <summary>
-            /// Adds an entry directly after the last entry in IndexList and returns its offset. For
-            /// example, if the last entry has Offset 40 and Length 10, the new entry starts at 50;
-            /// an empty list gives 0.
+            /// Adds an entry after the furthest entry in the data file and returns its offset. For
+            /// example, if that entry has Offset 40 and Length 10, the new entry starts at 50; an
+            /// empty list gives 0. In IndexList a section's new entry goes after that section's
+            /// last entry, so each section's entries follow its header.
             /// </summary>
             public long AddIndex(string id, string section, Int64 entryLength) 
             {
@@ -82,8 +83,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 
                 if(IndexList.Count > 0)
                 {
-                    IndexData lastIndexEntry = IndexList.Last();
-                    startPos += (lastIndexEntry.Offset + lastIndexEntry.Length);
+                    startPos = IndexList.Max(entry => entry.Offset + entry.Length);
                 }
 
                 IndexData newEntry = null;
@@ -110,7 +110,12 @@ namespace CALBETO.Visual.Components.CPI.Xml
 
                     IndexMap[section].Add(id, newEntry);
 
-                    IndexList.Add(newEntry);
+                    int position = IndexList.IndexOf(IndexMap[section][section]) + 1;
+                    while (position < IndexList.Count && !(IndexList[position] is SectionIndexData))
+                    {
+                        position++;
+                    }
+                    IndexList.Insert(position, newEntry);
                 }
 
                 newEntry.ID = id;
@@ -547,7 +552,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
                 {
                     throw new Exception(string.Format(Localization.Properties.Resources.Components_TXT_FileAccessFailed, FileIdx.DataFile));
                 }
-                fs = File.OpenRead(FileIdx.DataFile);
+                fs = new FileStream(FileIdx.DataFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
 
                 try
                 {
@@ -581,9 +586,8 @@ namespace CALBETO.Visual.Components.CPI.Xml
         #region Private Methods
 
         /// <summary>
-        /// Rebuilds IndexMap from IndexList. This works only because every section header appears
-        /// in the list before that section's entries. An entry placed before any header would look
-        /// up a null key and throw.
+        /// Rebuilds IndexMap from IndexList, where AddIndex keeps each section's entries directly
+        /// after its header. An entry placed before any header would look up a null key and throw.
         /// </summary>
         private void ReadIndex()
         {
@@ -701,13 +705,13 @@ namespace CALBETO.Visual.Components.CPI.Xml
                 {
                     if (File.Exists(FileIdx.DataFile) == false)
                     {
-                        _dataFileStream = File.Create(FileIdx.DataFile);
+                        _dataFileStream = new FileStream(FileIdx.DataFile, FileMode.Create, FileAccess.Write, FileShare.Read);
                     }
                     else
                     {
-                        // OpenWrite keeps the existing content, so earlier entries stay at their
+                        // OpenOrCreate keeps the existing content, so earlier entries stay at their
                         // indexed offsets.
-                        _dataFileStream = File.OpenWrite(FileIdx.DataFile);
+                        _dataFileStream = new FileStream(FileIdx.DataFile, FileMode.OpenOrCreate, FileAccess.Write, FileShare.Read);
                     }
                 }
                 else
