@@ -150,7 +150,7 @@ namespace CALBETO.Visual.Components.CPI.Tests
         [Fact]
         public void TextIsCompressedAndDecompressed()
         {
-            string text = "<data3D refID=\"6\"><p nr=\"0\" x=\"0\" y=\"0\" z=\"0\" /></data3D>";
+            string text = "<data3D refID=\"6\"><p nr=\"0\" x=\"0\" y=\"0\" z=\"0\" /></data3D> Übergang Säule";
 
             byte[] compressed = Common.Common.Compress(text);
 

@@ -299,9 +299,7 @@ namespace CALBETO.Visual.Components.CPI.Common
         {
             if (theData != null)
             {
-                // ASCII encoding replaces every character above 127 with '?', so non-ASCII text
-                // does not survive a round trip through Compress and DecompressToString.
-                byte[] byteArray = System.Text.Encoding.ASCII.GetBytes(theData);
+                byte[] byteArray = System.Text.Encoding.UTF8.GetBytes(theData);
                 return Compress(byteArray);
             }
             return null;
@@ -353,7 +351,7 @@ namespace CALBETO.Visual.Components.CPI.Common
         public static string DecompressToString(byte[] theArray)
         {
             byte[] byteArray = Decompress(theArray);
-            return System.Text.Encoding.ASCII.GetString(byteArray);
+            return System.Text.Encoding.UTF8.GetString(byteArray);
         }
 
         /// <summary>
