@@ -22,7 +22,7 @@ namespace CALBETO.Visual.Components.CPI
         /// <summary>
         /// Identity ISO4217 currency code.
         /// </summary>
-        public byte? IsoCode;
+        public int? IsoCode;
     }
 
     /// <summary>

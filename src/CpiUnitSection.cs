@@ -221,27 +221,30 @@ namespace CALBETO.Visual.Components.CPI.Common
             return digitMode;
         }
 
-        // Global array caching conversion values
-        static Dictionary<string, Dictionary<string, ConversionValues>> CachedConversionFactors
+        // Array caching conversion values of this section's units, keyed by unit names
+        Dictionary<string, Dictionary<string, ConversionValues>> CachedConversionFactors
             = new Dictionary<string, Dictionary<string, ConversionValues>>();
 
         //decide if there is already an entry in cache, if it exists fill values accordingly
         //  if function returns false there is no entry so far
-        static private bool GetCachedConversionFactor(string sourceUnit, string destUnit, out ConversionValues existingfactor)
+        private bool GetCachedConversionFactor(string sourceUnit, string destUnit, out ConversionValues existingfactor)
         {
-            // Reads happen without the lock that AddConversionFactorToCache takes, so a read can
-            // run while another thread is writing to the dictionary.
-            existingfactor = null;
-            Dictionary<string, ConversionValues> destsAndResults;
-            bool sourceExists = CachedConversionFactors.TryGetValue(sourceUnit, out destsAndResults);
-            if (sourceExists && destsAndResults.TryGetValue(destUnit, out existingfactor))
+            // Reads take the same lock as AddConversionFactorToCache, so a read never runs while
+            // another thread is writing to the dictionary.
+            lock (CachedConversionFactors)
             {
-                return true;
+                existingfactor = null;
+                Dictionary<string, ConversionValues> destsAndResults;
+                bool sourceExists = CachedConversionFactors.TryGetValue(sourceUnit, out destsAndResults);
+                if (sourceExists && destsAndResults.TryGetValue(destUnit, out existingfactor))
+                {
+                    return true;
+                }
+                return false;
             }
-            return false;
         }
 
-        static private void AddConversionFactorToCache(string sourceUnit, string destUnit, ConversionValues convValues)
+        private void AddConversionFactorToCache(string sourceUnit, string destUnit, ConversionValues convValues)
         {
             lock (CachedConversionFactors)
             {
@@ -499,8 +502,11 @@ namespace CALBETO.Visual.Components.CPI.Common
                 // change from outer unit to linear unit
                 objUnit = GetUnit(objUnit.BaseUnit);
 
-                // GetUnit returns null for a base unit that is not defined, and then this line
-                // throws NullReferenceException.
+                // GetUnit returns null for a base unit that is not defined; the chain ends there.
+                if (objUnit == null)
+                {
+                    break;
+                }
                 if (!string.IsNullOrEmpty(objUnit.LinearBaseUnit))
                 {
                     outUnit = objUnit.Name.ToLower();
@@ -524,7 +530,11 @@ namespace CALBETO.Visual.Components.CPI.Common
             // reset the object unit
             objUnit = GetUnit(lowerInUnit);
 
-            // Throws NullReferenceException if inUnit names no defined unit.
+            // A unit that is not defined has no linear base unit.
+            if (objUnit == null)
+            {
+                return "";
+            }
             string basisUnit = objUnit.BaseUnit;
 
             // reset the object unit

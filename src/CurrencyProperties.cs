@@ -9,6 +9,6 @@ namespace CALBETO.Visual.Components.CPI
         public byte? FracDigits;
         public string Desc;
         public string Name;
-        public byte? IsoCode;
+        public int? IsoCode;
     }
 }

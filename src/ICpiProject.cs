@@ -179,7 +179,7 @@ namespace CALBETO.Visual.Components.CPI
         /// </summary>
         byte? FracDigits { get; set; }
         string Name { get; set; }
-        byte? IsoCode { get; set; }
+        int? IsoCode { get; set; }
         bool IsValid(ValidationContext context);
     }
 

@@ -312,11 +312,11 @@ namespace CALBETO.Visual.Components.CPI.Common
         {
             if (theData != null)
             {
-                byte[] byteArray = System.Text.Encoding.ASCII.GetBytes(theData);
+                byte[] byteArray = System.Text.Encoding.UTF8.GetBytes(theData);
                 byte[] compressed = Compress(byteArray);
-                // The GZip output is arbitrary binary; decoding it as ASCII turns every byte above
-                // 127 into '?', so this string cannot be turned back into the compressed bytes.
-                return System.Text.Encoding.ASCII.GetString(compressed);
+                // The GZip output is arbitrary binary, so it is returned as Base64 text, which
+                // Convert.FromBase64String turns back into the compressed bytes.
+                return System.Convert.ToBase64String(compressed);
             }
             return null;
         }

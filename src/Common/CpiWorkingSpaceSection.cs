@@ -42,7 +42,7 @@ namespace CALBETO.Visual.Components.CPI.Common
 		{
 			if (_workingSpaceList.Count > 0)
 				return false;
-			return true;
+			return base.IsEmpty();
 		}
 
 		/// <summary>

@@ -429,10 +429,12 @@ namespace CALBETO.Visual.Components.CPI.Common
 			if (model1)
 			{
 				_containerTotal1 += rootContainer.Containers.Count();
+				_compositeTotal1 += rootContainer.Containers.Count(c => c.IsComposite);
 			}
 			else
 			{
 				_containerTotal2 += rootContainer.Containers.Count();
+				_compositeTotal2 += rootContainer.Containers.Count(c => c.IsComposite);
 			}
 
 			foreach (IContainer c in rootContainer.Containers)
@@ -1746,9 +1748,8 @@ namespace CALBETO.Visual.Components.CPI.Common
 			pCount = o.Polygons.Count();
 			foreach (IPolygon p in o.Polygons)
 			{
-				// This dereferences Tessellation for every polygon, so each polygon is expected to
-				// have a non-null Tessellation here.
-				tCount += p.Tessellation.Count();
+				// A polygon without a tessellation adds no triangles.
+				tCount += p.Tessellation == null ? 0 : p.Tessellation.Count();
 			}
 
 			foreach (IFace f in o.Faces)
@@ -1757,7 +1758,7 @@ namespace CALBETO.Visual.Components.CPI.Common
 				pCount += f.Polygons.Count();
 				foreach (IPolygon p in f.Polygons)
 				{
-					tCount += p.Tessellation.Count();
+					tCount += p.Tessellation == null ? 0 : p.Tessellation.Count();
 				}
 			}
 
@@ -1769,7 +1770,7 @@ namespace CALBETO.Visual.Components.CPI.Common
 					pCount += f.Polygons.Count();
 					foreach (IPolygon p in f.Polygons)
 					{
-						tCount += p.Tessellation.Count();
+						tCount += p.Tessellation == null ? 0 : p.Tessellation.Count();
 					}
 				}
 			}
@@ -2134,8 +2135,8 @@ namespace CALBETO.Visual.Components.CPI.Common
 		/// </summary>
 		private bool CompareMaterialSection(ICpiMaterialSection section1, ICpiMaterialSection section2)
 		{
-			_materialTotal1 += section1.MaterialSet.Count();
-			_materialTotal2 += section2.MaterialSet.Count();
+			_materialTotal1 += section1 == null ? 0 : section1.MaterialSet.Count();
+			_materialTotal2 += section2 == null ? 0 : section2.MaterialSet.Count();
 
 			bool related = true;
 
@@ -2291,8 +2292,8 @@ namespace CALBETO.Visual.Components.CPI.Common
 
 		private bool ComparePropertySection(ICpiPropertySection section1, ICpiPropertySection section2)
 		{
-			_propertyTotal1 += section1.PropertyList.Count();
-			_propertyTotal2 += section2.PropertyList.Count();
+			_propertyTotal1 += section1 == null ? 0 : section1.PropertyList.Count();
+			_propertyTotal2 += section2 == null ? 0 : section2.PropertyList.Count();
 
 			bool related = true;
 
@@ -3082,8 +3083,9 @@ namespace CALBETO.Visual.Components.CPI.Common
 					bool isEqual = false;
 					// When errors are not logged, the element lists are compared as well. When
 					// they are logged, the elements are skipped; in that mode isEqual reflects
-					// only the set attributes, which CompareSet checks before its elements.
-					if (!CompareSet(m1.RefSet, m2.RefSet, logError, !logError, out isEqual))
+					// only the set attributes, which CompareSet checks before its elements. Each
+					// candidate is only probed, so CompareSet logs nothing here.
+					if (!CompareSet(m1.RefSet, m2.RefSet, false, !logError, out isEqual))
 					{
 						continue;
 					}
@@ -3962,9 +3964,13 @@ namespace CALBETO.Visual.Components.CPI.Common
 			_missingContacts1 = new Dictionary<string, Dictionary<string, IContact>>();
 			_missingContacts2 = new Dictionary<string, Dictionary<string, IContact>>();
 
-			// The result is not used directly; the contacts count toward the outcome only through
-			// whatever is left in the missing collections after the intersections are compared.
-			CompareContactLists(section1.ListOfContactLists, section2.ListOfContactLists);
+			// The result covers the contact lists that have no partner; the contacts count toward the
+			// outcome only through whatever is left in the missing collections after the
+			// intersections are compared.
+			if (!CompareContactLists(section1.ListOfContactLists, section2.ListOfContactLists))
+			{
+				related = false;
+			}
 			if (!CompareIntersectionLists(section1.ListOfIntersectionLists, section2.ListOfIntersectionLists))
 			{
 				related = false;
@@ -4037,10 +4043,9 @@ namespace CALBETO.Visual.Components.CPI.Common
 				c2 = FindContactList(c1, c2List);
 				if (c2 != null)
 				{
-					if (!CompareContactList(c1, c2))
-					{
-						related = false;
-					}
+					// The contacts count through the missing collections, which the intersections
+					// may still clear, so only unpaired lists decide the result here.
+					CompareContactList(c1, c2);
 					c2List.Remove(c2);
 
 				}

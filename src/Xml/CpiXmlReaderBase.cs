@@ -1112,10 +1112,10 @@ namespace CALBETO.Visual.Components.CPI.Xml
 		{
 			BaseCurrencyProperties prop = new BaseCurrencyProperties();
 			prop.Desc = xmlReader.GetAttribute("desc");
-			// FracDigits and IsoCode come from GetAttributeAsByte, so each value must fit into 0
-			// to 255 to be taken.
+			// FracDigits comes from GetAttributeAsByte, so it must fit into 0 to 255 to be taken;
+			// IsoCode is the three-digit numeric ISO 4217 code.
 			prop.FracDigits = xmlReader.GetAttributeAsByte("fracDigits");
-			prop.IsoCode = xmlReader.GetAttributeAsByte("isoCode");
+			prop.IsoCode = xmlReader.GetAttributeAsInt32("isoCode");
 			prop.Name = xmlReader.ReadString();
 			CreateBaseCurrency(prop);
 
@@ -1127,7 +1127,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 			CurrencyProperties prop = new CurrencyProperties();
 			prop.Desc = xmlReader.GetAttribute("desc");
 			prop.FracDigits = xmlReader.GetAttributeAsByte("fracDigits");
-			prop.IsoCode = xmlReader.GetAttributeAsByte("isoCode");
+			prop.IsoCode = xmlReader.GetAttributeAsInt32("isoCode");
 			prop.Rate = xmlReader.GetAttributeAsDouble("rate");
 			prop.Name = xmlReader.ReadString();
 			
