@@ -94,15 +94,11 @@ namespace CALBETO.Visual.Components.CPI.Xml
 			return ToString((double)value, fractionalDigitsCount);
 		}
 
-		/// <summary>
-		/// Parses with the current culture, unlike the other parsers here, so group or sign symbols
-		/// follow the machine's locale.
-		/// </summary>
 		public static int? ToInt32(string value)
 		{
 			int? result = null;
 			int parsedValue;
-			if (int.TryParse(value, out parsedValue))
+			if (int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out parsedValue))
 			{
 				result = parsedValue;
 			}
@@ -111,7 +107,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 
 		public static string ToString(int value)
 		{
-			return Convert.ToString(value);
+			return Convert.ToString(value, CultureInfo.InvariantCulture);
 		}
 
 		public static byte? ToByte(string value)

@@ -61,15 +61,15 @@ namespace CALBETO.Visual.Components.CPI.Xml
             get { return _filter; }
             set
             {
-                // Assigning null clears the current filter in place rather than replacing it, so
-                // the writer always has a filter object.
+                // Assigning null gives the writer a new empty filter, so the writer always has a
+                // filter object and one assigned before is left as it is.
                 if (value != null)
                 {
                     _filter = value;
                 }
                 else
                 {
-                    _filter.Clear();
+                    _filter = new ModelFilter();
                 }
             }
         }
@@ -104,9 +104,9 @@ namespace CALBETO.Visual.Components.CPI.Xml
 
             try
             {
-                // ToLower uses the current culture here. Files ending in ".cpi" go to the ZIP
-                // tool, and when no tool is assigned nothing is written for them.
-                if (cpiFileName.ToLower().EndsWith(".cpi"))
+                // Files ending in ".cpi" (any case, in any culture) go to the ZIP tool, and when no
+                // tool is assigned nothing is written for them.
+                if (cpiFileName.ToLowerInvariant().EndsWith(".cpi"))
                 {
                     if (CpiZipTool != null)
                     {
@@ -172,12 +172,12 @@ namespace CALBETO.Visual.Components.CPI.Xml
             catch (Exception ex)
             {
                 // The failure is rethrown with the localized file name and the original message.
-                // The new exception takes ex.InnerException as its inner exception.
+                // The new exception takes the caught one as its inner exception.
                 var mess = string.Format(Resources.Components_TXT_WritingFileFailed, cpiFileName);
                 mess += "\n\n";
                 mess += Resources.Components_TXT_Details + "\n";
                 mess += ex.Message;
-                throw new Exception(mess, ex.InnerException);
+                throw new Exception(mess, ex);
             }
         }
 
@@ -845,16 +845,22 @@ namespace CALBETO.Visual.Components.CPI.Xml
                     AddToIDMapping(schedule.ID, false);
                     foreach (var act in schedule.Activities)
                     {
-                        AddToIDMapping(act.ID, false);
-                        foreach (var sub in act.Activities)
-                        {
-                            AddToIDMapping(sub.ID, false);
-                        }
+                        MapIDsActivity(act);
                     }
                 }
 
                 MapIDsPropertySection(activitySection.PropertySection);
 				MapIDsSetSection(activitySection.SetSection);
+            }
+        }
+
+        // Activities are nested to any depth, as WriteActivity writes them.
+        private void MapIDsActivity(IActivity act)
+        {
+            AddToIDMapping(act.ID, false);
+            foreach (var sub in act.Activities)
+            {
+                MapIDsActivity(sub);
             }
         }
 
@@ -971,8 +977,15 @@ namespace CALBETO.Visual.Components.CPI.Xml
 
         private void MapIDsBS(ICpiObjects cpiObjects)
         {
+            // As in MapIDs, the duplicate check starts fresh, and with mapping off every ID is
+            // written as it is.
+            _uniqueIDs.Clear();
             _containerDict.Clear();
             _localID.Clear();
+            if (!DoIDMapping)
+            {
+                return;
+            }
             _idCounter = 1;
 
             foreach (var bsType in cpiObjects.BsSection.BsTypes)
@@ -3643,7 +3656,8 @@ namespace CALBETO.Visual.Components.CPI.Xml
             if (!string.IsNullOrEmpty(context.ChangedBy))
             {
                 myXmlWriter.WriteAttributeString("changedBy", context.ChangedBy);
-                myXmlWriter.WriteAttributeString("changed", context.CreatedTime);
+                // UpdateCpiContext sets ChangedBy for this write, so the change time is now.
+                myXmlWriter.WriteAttributeString("changed", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss"));
             }
 
             myXmlWriter.WriteAttributeString("cpiversion", "1.4");

@@ -209,17 +209,17 @@ namespace CALBETO.Visual.Components.CPI.Xml
 
             UseFixLineLengthForDataFile = false;
 
-            // UTF-8 keeps the static UTF-8 padding bytes. Unicode replaces those static fields for
-            // every instance, because they are static. Only the first byte of each UTF-16
-            // character is kept.
+            // UTF-8 keeps the UTF-8 padding bytes. Unicode pads with whole UTF-16 characters, on a
+            // line of an even length.
             if (_encoding.EncodingName == Encoding.UTF8.EncodingName) 
             {
                 return;
             }
             if (_encoding.EncodingName == Encoding.Unicode.EncodingName)
             {
-                SpaceAsByte = Encoding.Unicode.GetBytes(" ")[0];
-                NewLineAsByte = Encoding.Unicode.GetBytes("\n")[0];
+                SpaceAsBytes = Encoding.Unicode.GetBytes(" ");
+                NewLineAsBytes = Encoding.Unicode.GetBytes("\n");
+                _lineLength = 256;
                 return;
             }
         }
@@ -820,8 +820,8 @@ namespace CALBETO.Visual.Components.CPI.Xml
         }
 
         /// <summary>
-        /// Pads the text to the buffer length and puts a newline byte in the last position. Text
-        /// that fills the whole buffer therefore loses its last byte to the newline.
+        /// Pads the text to the buffer length and puts a newline in the last position. Text that
+        /// leaves no room for the newline is refused.
         /// </summary>
         private void ConvertToBytesWithConstantLength(string str, byte[] bytes)
         {
@@ -831,12 +831,12 @@ namespace CALBETO.Visual.Components.CPI.Xml
 
             byte[] temp = CpiXmlConvert.ToBytes(str, _encoding);
 
-            if (temp.Length > bytes.Length)
+            if (temp.Length > bytes.Length - NewLineAsBytes.Length)
             {
                 throw new Exception(Localization.Properties.Resources.Components_TXT_MaxBufferSizeExceeded);
             }
 
-            for (int i = 0; i < bytes.Length - 1; i++)
+            for (int i = 0; i < bytes.Length - NewLineAsBytes.Length; i++)
             {
                 if (i < temp.Length)
                 {
@@ -844,11 +844,11 @@ namespace CALBETO.Visual.Components.CPI.Xml
                 }
                 else
                 {
-                    bytes[i] = SpaceAsByte;
+                    bytes[i] = SpaceAsBytes[(i - temp.Length) % SpaceAsBytes.Length];
                 }
             }
 
-            bytes[bytes.Length - 1] = NewLineAsByte;
+            NewLineAsBytes.CopyTo(bytes, bytes.Length - NewLineAsBytes.Length);
         }
 
         private string GetString(byte[] bytes)
@@ -867,7 +867,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
         #endregion
 
         static char[] NewLine = new char[] { '\n', '\r' };
-        static byte SpaceAsByte = Encoding.UTF8.GetBytes(" ")[0];
-        static byte NewLineAsByte = Encoding.UTF8.GetBytes("\n")[0];
+        byte[] SpaceAsBytes = Encoding.UTF8.GetBytes(" ");
+        byte[] NewLineAsBytes = Encoding.UTF8.GetBytes("\n");
     }
 }

@@ -121,6 +121,11 @@ namespace CALBETO.Visual.Components.CPI.Xml
             {
                 Sections = new SectionFilter(EFilterMode.Include);
             }
+            // An include request against an Exclude filter is ignored.
+            if (Sections.Mode == EFilterMode.Exclude)
+            {
+                return this;
+            }
             // Include Section
             Sections.Insert(section.ToString(), null, false);
             return this;
@@ -451,10 +456,9 @@ namespace CALBETO.Visual.Components.CPI.Xml
         {
             if (Sections == null)
             {
-                // A new section filter made here is in Exclude mode, and SectionFilter.Add ignores
-                // every call on an Exclude filter, so when none exists this call creates the
-                // filter but stores no id.
-                Sections = new SectionFilter(EFilterMode.Exclude);
+                // A new section filter made here is in Include mode, so the id entry can be
+                // stored; on an existing Exclude filter SectionFilter.Add returns without change.
+                Sections = new SectionFilter(EFilterMode.Include);
             }
             if (subSection == null)
             {

@@ -12,6 +12,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 		public event ProgressDispatcher DispatchProgress;
 
 		private System.Timers.Timer _timer;
+		private readonly object _progressLock = new object();
 
 		public ProgressInfo Progress { get; private set; }
 		public long? StreamLength { get; set; }
@@ -51,13 +52,17 @@ namespace CALBETO.Visual.Components.CPI.Xml
 
 			// Example: file 2 of 4 at 50% gives (1 + 0.5) / 4 = 0.375.
 			double progressValue = ((double)(Progress.CurrentFileCount - 1) + Progress.ProgressOfCurrentFile) / (double)Progress.TotalFileCount;
-			// Progress only moves forward, except for a zero value, which is always passed on.
-			if (progressValue > Progress.ProgressValue || progressValue == 0)
+			// Progress only moves forward, except for a zero value, which is always passed on. The
+			// lock keeps a timer tick and StopMonitoring from interleaving check and set.
+			lock (_progressLock)
 			{
-				Progress.ProgressValue = progressValue;
-				if (DispatchProgress != null)
+				if (progressValue > Progress.ProgressValue || progressValue == 0)
 				{
-					DispatchProgress(Progress);
+					Progress.ProgressValue = progressValue;
+					if (DispatchProgress != null)
+					{
+						DispatchProgress(Progress);
+					}
 				}
 			}
 		}
@@ -99,12 +104,15 @@ namespace CALBETO.Visual.Components.CPI.Xml
 				_timer.Stop();
 				// Forces 100% only once the last file has started, so stopping early does not
 				// report completion.
-				if ((Progress.ProgressValue < 1.0) && (Progress.CurrentFileCount == Progress.TotalFileCount))
+				lock (_progressLock)
 				{
-					Progress.ProgressValue = 1.0;
-					if (DispatchProgress != null)
+					if ((Progress.ProgressValue < 1.0) && (Progress.CurrentFileCount == Progress.TotalFileCount))
 					{
-						DispatchProgress(Progress);
+						Progress.ProgressValue = 1.0;
+						if (DispatchProgress != null)
+						{
+							DispatchProgress(Progress);
+						}
 					}
 				}
 				StreamLength = null;

@@ -108,11 +108,10 @@ namespace CALBETO.Visual.Components.CPI.Xml
                 return null;
             }
 
-            // Unlike the double array, empty entries are kept, so "0  1" splits into three entries
-            // and the empty one yields no index.
-            var splitted = value.Split(new[] { ' ' });
-            // Every entry gets a slot, so each unparsed or empty entry becomes a trailing zero,
-            // which reads as index 0: "0  1" gives {0, 1, 0}.
+            // Runs of spaces are dropped, as for the double array, so "0  1" gives {0, 1}.
+            var splitted = value.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            // Every entry gets a slot, so each unparsed entry becomes a trailing zero, which reads
+            // as index 0: "0 x 1" gives {0, 1, 0}.
             var array = new int[splitted.Length];
 
             int index = 0;
