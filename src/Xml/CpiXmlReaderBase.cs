@@ -184,14 +184,13 @@ namespace CALBETO.Visual.Components.CPI.Xml
 
         /// <summary>
         /// Maps an ID from the file through the IDMapping table. An ID that has no mapping is
-        /// returned unchanged, so files without IDMapping keep their own IDs. The key must not be
-        /// null, because Dictionary.TryGetValue throws on a null key. That is why several callers
-        /// test the attribute before calling this.
+        /// returned unchanged, so files without IDMapping keep their own IDs. A missing attribute
+        /// passes through as null.
         /// </summary>
         protected string GetExternalID(string key)
         {
             string val = null;
-            if (!_externalID.TryGetValue(key, out val))
+            if (key == null || !_externalID.TryGetValue(key, out val))
             {
                 return key;
             }
@@ -233,6 +232,11 @@ namespace CALBETO.Visual.Components.CPI.Xml
 			_stringMap.Clear();
 			_propertyMap.Clear();
 			_sections = null;
+			_unitStack.Clear();
+			_itemsStack.Clear();
+			_viewContainerStack.Clear();
+			_hRefProp = new HRefProperties();
+			_hRefRelProp = new HRefRelProperties();
 		}
 
         public ProgressMonitor ProgressMonitor { get; set; }
@@ -335,7 +339,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 
 			try
 			{
-                if (cpiFileName.ToLower().EndsWith(".cpi"))
+                if (cpiFileName.ToLowerInvariant().EndsWith(".cpi"))
                 {
                     if (CpiZipTool != null)
                     {
@@ -371,7 +375,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 					LogMemory(-1);
 
 					TimeSpan span = DateTime.Now - startTime;
-					string elapsed = string.Format("{0:00}:{1:00}:{2:00}.{3:00}", span.Hours, span.Minutes, span.Seconds, span.Milliseconds);
+					string elapsed = string.Format("{0:00}:{1:00}:{2:00}.{3:000}", (int)span.TotalHours, span.Minutes, span.Seconds, span.Milliseconds);
 					Console.WriteLine(CALBETO.Visual.Components.Localization.Properties.Resources.Components_TXT_ReadingFileFinishedElapsedTime, System.DateTime.Now.ToString(TIME_FORMAT), elapsed);
 				}
 			}
@@ -454,7 +458,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 
 			try
 			{
-				XmlTextReader xmlReader = new XmlTextReader(filename);
+				using XmlTextReader xmlReader = new XmlTextReader(filename);
 				xmlReader.XmlResolver = null;
 				while (xmlReader.Read())
 				{
@@ -490,7 +494,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 
 			try
 			{
-				XmlTextReader xmlReader = new XmlTextReader(filename);
+				using XmlTextReader xmlReader = new XmlTextReader(filename);
 				xmlReader.XmlResolver = null;
 				while (xmlReader.Read())
 				{
@@ -525,7 +529,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 			long availMem = 0;
 			try
 			{
-				PerformanceCounter pc = new PerformanceCounter("Memory", "Available Bytes");
+				using PerformanceCounter pc = new PerformanceCounter("Memory", "Available Bytes");
 				availMem = System.Convert.ToInt64(pc.NextValue() / (1024.0f * 1024.0f));
 
 				if (diffTo > 0)
@@ -1824,7 +1828,8 @@ namespace CALBETO.Visual.Components.CPI.Xml
 				return true;
 			}
 
-			string dataType = GetStringInstance(xmlReader.GetAttribute("datatype"));
+			// A property without a datatype is read as a string.
+			string dataType = GetStringInstance(xmlReader.GetAttribute("datatype") ?? "xs:string");
 			string unit = GetStringInstance(xmlReader.GetAttribute("unit"));
 			string valueString = xmlReader.ReadString();
 			// Normalizing must come before the conversion, because ConvertPropertyValueToObject
@@ -2268,8 +2273,8 @@ namespace CALBETO.Visual.Components.CPI.Xml
 							break;
 
 						case "objectSection":
-                            // A nested objectSection pushes its unit here. It is popped on the
-                            // EndElement case below, not by CloseElement.
+                            // A nested objectSection pushes its unit here. Reading or skipping it
+                            // consumes its end tag, so it is popped right after.
                             PushUnit(xmlReader.GetAttribute("unit"), "objectSection");
 							if (ModelFilter.IsSectionIncluded(Filter, xmlReader.Name))
 							{
@@ -2281,6 +2286,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 							{
 								xmlReader.Skip();
 							}
+							PopUnit();
 							break;
 
 						case "objectDataSection":
@@ -2307,10 +2313,6 @@ namespace CALBETO.Visual.Components.CPI.Xml
                     {
                         case "viewContainer":
                             CloseElementViewContainer();
-                            break;
-
-                        case "objectSection":
-                            PopUnit();
                             break;
                     }
                 }
@@ -2606,8 +2608,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 		{
 			ScheduleProperties properties = new ScheduleProperties();
 			properties.ID = GetExternalID(xmlReader.GetAttribute("ID"));
-			// GetExternalID is not given null here only if an ID is present. A schedule without
-			// one is rejected.
+			// A schedule without an ID is rejected.
 			if (string.IsNullOrEmpty(properties.ID))
 			{
 				return false;
