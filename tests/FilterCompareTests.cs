@@ -51,6 +51,20 @@ namespace CALBETO.Visual.Components.CPI.Tests
         }
 
         [Fact]
+        public void IncludedSectionsAndIdsAreKept()
+        {
+            var objectsAfterExclude = new ModelFilter();
+            objectsAfterExclude.ExcludeSection(typeof(ICpiPerformanceFactorSection), null).IncludeSection(typeof(ICpiObjectSection));
+            Assert.Contains("object3D wall-1 Wall", Print(Write(objectsAfterExclude)));
+
+            var wallProperties = new ModelFilter();
+            wallProperties.IncludeIdForSection(typeof(ICpiObjectSection), typeof(ICpiPropertySection), "wall-1");
+            string printed = Print(Write(wallProperties));
+            Assert.Contains("property wall-1 Type", printed);
+            Assert.DoesNotContain("beam-1", printed);
+        }
+
+        [Fact]
         public void EqualCopyIsRelatedAndLogsNothing()
         {
             var comparer = new ModelComparer(Folder);
@@ -82,6 +96,30 @@ namespace CALBETO.Visual.Components.CPI.Tests
         }
 
         [Fact]
+        public void MissingSectionsListsAndTessellationsAreCompared()
+        {
+            CpiObjects model1 = SampleModel.Build();
+            CpiObjects model2 = SampleModel.Build();
+            foreach (CpiObjects model in new[] { model1, model2 })
+            {
+                ((Container)model.ObjectSection.RootContainers.First().Containers.First()).AddObject3D(new PolygonObject("slab-1", "Slab"));
+            }
+            model2.ObjectSection.PropertySection = null;
+            model1.TopologySection.AddContactList(new ContactList { Eps = 0.5, Unit = "m" });
+            var comparer = new ModelComparer(Folder);
+
+            Assert.False(comparer.Compare(model1, model2));
+
+            string log = File.ReadAllText(comparer.LogFile);
+            Assert.Contains(">> missing in model 2 <<\tpropertySection", log);
+            Assert.Contains(">> missing in model 2 <<\tcontact list", log);
+            Assert.DoesNotContain("slab-1", log);
+
+            model1.ObjectSection.PropertySection = null;
+            Assert.False(new ModelComparer(Folder).Compare(model1, model2));
+        }
+
+        [Fact]
         public void SetsInAnotherOrderAreRelatedByContent()
         {
             CpiObjects model1 = SampleModel.Build();
@@ -104,7 +142,7 @@ namespace CALBETO.Visual.Components.CPI.Tests
             CpiObjects model1 = SampleModel.Build();
             CpiObjects model2 = SampleModel.Build();
             model1.LoggingSection.AddMsgGrp(new MsgGrp("grp", "Checks", new MsgInfo("clash", walls)));
-            model2.LoggingSection.AddMsgGrp(new MsgGrp("grp", "Checks", new MsgInfo("clash", walls, beams)));
+            model2.LoggingSection.AddMsgGrp(new MsgGrp("grp", "Checks", new MsgInfo("clash", beams, walls)));
             var comparer = new ModelComparer(Folder);
 
             Assert.False(comparer.Compare(model1, model2));
@@ -112,6 +150,7 @@ namespace CALBETO.Visual.Components.CPI.Tests
             string log = File.ReadAllText(comparer.LogFile);
             Assert.Contains(">> missing in model 1 <<\tmsgGrp\tID\tgrp\tmsgSet ID\tset-beams", log);
             Assert.DoesNotContain(">> missing in model 2 <<", log);
+            Assert.DoesNotContain(">> existing but different <<", log);
         }
     }
 }

@@ -40,6 +40,15 @@ namespace CALBETO.Visual.Components.CPI.Tests
             string outUnit = null;
             Assert.Equal("m", units.SearchForUnitWithLU("in", ref outUnit));
             Assert.Equal("ft", outUnit);
+            Assert.Equal("", units.SearchForUnitWithLU("yd", ref outUnit));
+            units.AddUnit(new Unit("chain", "rod", 4.0, 1));
+            Assert.Equal("", units.SearchForUnitWithLU("chain", ref outUnit));
+
+            var otherUnits = new CpiUnitSection();
+            otherUnits.AddUnit(new Unit("m", "m", 1.0, 1));
+            otherUnits.AddUnit(new Unit("mm", "m", 0.01, 1));
+            Assert.Equal(CpiUnitSection.EConversionResult.Ok, otherUnits.CalcFactorFromSourceToDest("mm", "m", ref factor, ref numerator, ref denominator));
+            Assert.Equal(0.01, factor, 12);
         }
 
         [Fact]
@@ -74,6 +83,24 @@ namespace CALBETO.Visual.Components.CPI.Tests
             Assert.Equal("<idx n=\"x\"l=\"3\"o=\"0\"n=\"y\"l=\"3\"o=\"3\"/>onetwo", d);
             Assert.Equal(IndexedSerializer.EError.IdMissingInIndex, idError);
             Assert.Equal(IndexedSerializer.EError.SectionMissingInIndex, sectionError);
+        }
+
+        [Fact]
+        public void FixedLengthUnicodeEntriesAreReadBack()
+        {
+            string index = PathOf("unicode.idx"), data = PathOf("unicode.dat");
+            var writer = new IndexedSerializer(index, data, System.Text.Encoding.Unicode) { UseFixLineLengthForDataFile = true };
+            writer.StartDataAccess();
+            writer.SerializeEntry("a", "first", "Säule");
+            writer.EndDataAccess();
+
+            var reader = new IndexedSerializer(index, data, System.Text.Encoding.Unicode) { UseFixLineLengthForDataFile = true };
+            reader.StartDataAccess();
+            string a;
+            reader.DeserializeEntry("a", "first", out a);
+            reader.EndDataAccess();
+
+            Assert.Equal("Säule", a);
         }
 
         [Fact]
@@ -145,6 +172,10 @@ namespace CALBETO.Visual.Components.CPI.Tests
             Assert.Equal(2.5, reader.GetAttributeAsDouble("y"));
             Assert.Equal(true, reader.GetAttributeAsBoolean("on"));
             Assert.Null(reader.GetAttributeAsDouble("missing"));
+
+            var navigator = new System.Xml.XPath.XPathDocument(new StringReader("<pl i=\"0  1 2\"/>")).CreateNavigator();
+            navigator.MoveToFirstChild();
+            Assert.Equal(new[] { 0, 1, 2 }, navigator.GetAttributeAsPointIndexArray("i", ""));
         }
 
         [Fact]
@@ -156,6 +187,7 @@ namespace CALBETO.Visual.Components.CPI.Tests
 
             Assert.NotEqual(text.Length, compressed.Length);
             Assert.Equal(text, Common.Common.DecompressToString(compressed));
+            Assert.Equal(text, Common.Common.DecompressToString(Convert.FromBase64String(Common.Common.CompressToString(text))));
         }
 
         [Fact]

@@ -133,6 +133,73 @@ namespace CALBETO.Visual.Components.CPI.Tests
         public bool IsValid(ValidationContext context) { return true; }
     }
 
+    public class Schedule : Entity, ISchedule
+    {
+        private readonly List<IActivity> _activities = new List<IActivity>();
+
+        public Schedule(string id, string name, params IActivity[] activities) : base(id, name) { _activities.AddRange(activities); }
+
+        public string Ref { get; set; }
+        public int? Duration { get; set; }
+        public IEnumerable<IActivity> Activities { get { return _activities; } set { } }
+        public string Desc { get; set; }
+        public IDateTimeGroup StartDate { get; set; }
+        public IDateTimeGroup EndDate { get; set; }
+        public void AddActivity(IActivity atv) { _activities.Add(atv); }
+    }
+
+    public class Activity : Entity, IActivity
+    {
+        private readonly List<IActivity> _activities = new List<IActivity>();
+
+        public Activity(string id, string name, params IActivity[] activities) : base(id, name) { _activities.AddRange(activities); }
+
+        public string WBS { get; set; }
+        public int? Duration { get; set; }
+        public string RefID { get; set; }
+        public EVisualisationType VisType { get; set; }
+        public IEnumerable<IActivity> Activities { get { return _activities; } }
+        public IDateTimeGroup StartDate { get; set; }
+        public IDateTimeGroup EndDate { get; set; }
+        public void AddSubActivity(IActivity atv) { _activities.Add(atv); }
+    }
+
+    /// <summary> A contact list without contacts. </summary>
+    public class ContactList : IContactList
+    {
+        public IEnumerable<IContact> Contacts { get { return Enumerable.Empty<IContact>(); } }
+        public void AddContact(IContact c) { }
+        public void RemoveContacts(string objID) { }
+        public int CountContacts() { return 0; }
+        public int ContactsCount { get { return 0; } }
+        public double Eps { get; set; }
+        public string Unit { get; set; }
+        public bool Sym { get; set; }
+        public bool IsValid(ValidationContext context) { return true; }
+    }
+
+    /// <summary> A 3D object of the example's kind that holds one polygon without a tessellation. </summary>
+    public class PolygonObject : Object3D, IObject3D
+    {
+        public PolygonObject(string id, string name) : base(id, name) { }
+
+        public new IEnumerable<IPolygon> Polygons { get { return new IPolygon[] { new Polygon() }; } }
+    }
+
+    public class Polygon : IPolygon
+    {
+        public EPolylineType Type { get; set; }
+        public int Length { get { return 0; } }
+        public IEnumerable<ITriangle> Tessellation { get { return null; } }
+        public IVertex Vertex(int index) { return null; }
+        public int VertexCount { get { return 0; } }
+        public List<IVertex> VerticesToList { get { return new List<IVertex>(); } }
+        public IEnumerable<IVertex> Vertices { get { return VerticesToList; } }
+        public Dictionary<IVertex, TextureCoordinates> TextureCoords { get; set; }
+        public void AddTriangle(ITriangle t) { }
+        public void AppendVertex(IVertex v) { }
+    }
+
     public class Unit : IUnit
     {
         public Unit(string name, string baseUnit, double convFactor, int dim)

@@ -221,6 +221,13 @@ namespace CALBETO.Visual.Components.CPI.Tests
 
             Assert.Equal(new[] { "bsType type-storey Storey storey", "bsItem item-l1 Level 1 type-storey storey-1",
                 "bsSet set-walls", "set set-walls Walls wall-1 wall-2" }, reader.Read);
+
+            var writer = new CpiXmlWriter();
+            Xml.Common.WriteBuildingStructureToFile(writer, model, file);
+            Xml.Common.WriteBuildingStructureToFile(writer, model, file);
+            writer.DoIDMapping = false;
+            Xml.Common.WriteBuildingStructureToFile(writer, model, file);
+            Assert.Contains("<bsItem ID=\"item-l1\"", File.ReadAllText(file));
         }
 
         private class BsReader : CpiXmlReaderDefault
@@ -250,6 +257,52 @@ namespace CALBETO.Visual.Components.CPI.Tests
             protected override bool CreateObjectSet(SetProperties prop, ICpiSection section)
             {
                 Read.Add(string.Join(" ", "set", prop.ExternalId, prop.Name, string.Join(" ", prop.Ids)));
+                return true;
+            }
+        }
+
+        [Fact]
+        public void NestedActivitiesAreMapped()
+        {
+            var model = new CpiObjects();
+            model.ActivitySection.AddTimeschedule(new Schedule("plan", "Plan", new Activity("act-1", "Shell", new Activity("act-2", "Walls", new Activity("act-3", "Plaster")))));
+            string file = PathOf("activities.cpixml");
+            new CpiXmlWriter().WriteCpiFile(model, file, false);
+
+            var ids = new HashSet<string>();
+            CpiXmlReaderBase.ReadIdList(file, ids);
+
+            Assert.Equal(new[] { "act-1", "act-2", "act-3", "plan" }, ids);
+            Assert.DoesNotContain("ID=\"act-3\"", File.ReadAllText(file));
+        }
+
+        [Fact]
+        public void CurrencyCodesAreRead()
+        {
+            string file = FileWith("currency.cpixml", "<objects cpiversion=\"1.4\"><content version=\"1.2\"><section name=\"currencySection\" /></content>"
+                + "<currencySection version=\"1.4\"><baseCurr isoCode=\"978\">EUR</baseCurr><curr isoCode=\"840\" rate=\"1.1\">USD</curr></currencySection></objects>");
+            var reader = new CurrencyReader();
+
+            reader.ReadCpiFile(file);
+
+            Assert.Equal(new[] { "EUR 978", "USD 840" }, reader.Currencies);
+        }
+
+        private class CurrencyReader : CpiXmlReaderDefault
+        {
+            public readonly List<string> Currencies = new List<string>();
+
+            public CurrencyReader() : base(null) { }
+
+            protected override bool CreateBaseCurrency(BaseCurrencyProperties prop)
+            {
+                Currencies.Add(prop.Name + " " + prop.IsoCode);
+                return true;
+            }
+
+            protected override bool CreateCurrency(CurrencyProperties prop)
+            {
+                Currencies.Add(prop.Name + " " + prop.IsoCode);
                 return true;
             }
         }
