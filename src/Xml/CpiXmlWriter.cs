@@ -3657,7 +3657,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
             {
                 myXmlWriter.WriteAttributeString("changedBy", context.ChangedBy);
                 // UpdateCpiContext sets ChangedBy for this write, so the change time is now.
-                myXmlWriter.WriteAttributeString("changed", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss"));
+                myXmlWriter.WriteAttributeString("changed", CpiXmlConvert.ToString(DateTime.UtcNow));
             }
 
             myXmlWriter.WriteAttributeString("cpiversion", "1.4");
