@@ -131,6 +131,9 @@ namespace CALBETO.Visual.Components.CPI.Tests
             filter.ExcludeSection(typeof(ICpiPerformanceFactorSection), null);
 
             Assert.Equal(Print(compact), Print(compact, filter));
+
+            var noMaterials = new ModelFilter().ExcludeSubSection(typeof(ICpiObjectSection), typeof(ICpiMaterialSection));
+            Assert.Contains("rootContainer root Site", Print(compact, noMaterials));
         }
 
         [Fact]

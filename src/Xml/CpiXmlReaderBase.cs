@@ -1372,7 +1372,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 							res = ReadContainer(xmlReader);
 							if (!res)
 							{
-                                xmlReader.Skip();
+                                SkipToEndTag(xmlReader);
 							    PopUnit();
 							}
 							else if (reader.IsEmptyElement)
@@ -1390,7 +1390,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 						case "rootContainer":
 					        if (Filter.IsSectionExcluded(typeof(ICpiObjectSection), typeof(IRootContainer)))
 					        {
-					            xmlReader.Skip();
+					            SkipToEndTag(xmlReader);
 					            break;
 					        }
 
@@ -1406,7 +1406,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
                             // skip, if properties are filtered
                             if (Filter.IsSectionExcluded(typeof(ICpiObjectSection), typeof(ICpiPropertySection)))
                             {
-                                xmlReader.Skip();
+                                SkipToEndTag(xmlReader);
                                 break;    
                             }
 
@@ -1416,7 +1416,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
                             // skip, if materials are filtered
                             if (Filter.IsSectionExcluded(typeof(ICpiObjectSection), typeof(ICpiMaterialSection)))
                             {
-                                xmlReader.Skip();
+                                SkipToEndTag(xmlReader);
                                 break;
                             }
                             res = ReadMaterialSection(xmlReader);
@@ -1425,7 +1425,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
                             // skip, if sets are filtered
                             if (Filter.IsSectionExcluded(typeof(ICpiObjectSection), typeof(ICpiSetSection)))
                             {
-                                xmlReader.Skip();
+                                SkipToEndTag(xmlReader);
                                 break;
                             }
                             res = ReadSetSection(xmlReader);
@@ -1978,7 +1978,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 							}
 							else
 							{
-								xmlReader.Skip();
+								SkipToEndTag(xmlReader);
 							}
 							break;
 
@@ -1997,7 +1997,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 							}
 							else
 							{
-								xmlReader.Skip();
+								SkipToEndTag(xmlReader);
 							}
 							break;
 
@@ -2016,7 +2016,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 							}
 							else
 							{
-								xmlReader.Skip();
+								SkipToEndTag(xmlReader);
 							}
 							break;
 					}
@@ -2274,7 +2274,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 
 						case "objectSection":
                             // A nested objectSection pushes its unit here. Reading or skipping it
-                            // consumes its end tag, so it is popped right after.
+                            // ends on its end tag, which this loop reads past, so it is popped right after.
                             PushUnit(xmlReader.GetAttribute("unit"), "objectSection");
 							if (ModelFilter.IsSectionIncluded(Filter, xmlReader.Name))
 							{
@@ -2284,7 +2284,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 							}
 							else
 							{
-								xmlReader.Skip();
+								SkipToEndTag(xmlReader);
 							}
 							PopUnit();
 							break;
@@ -2298,7 +2298,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 							}
 							else
 							{
-								xmlReader.Skip();
+								SkipToEndTag(xmlReader);
 							}
 							break;
 
@@ -2874,6 +2874,15 @@ namespace CALBETO.Visual.Components.CPI.Xml
                 xmlSubData = subData.ReadOuterXml();
             }
             return xmlSubData;
+        }
+
+        /// <summary>
+        /// Skips the element through a subtree reader, so the outer reader ends up on the element's
+        /// end tag and the loop over the enclosing subtree reads on with the node after it.
+        /// </summary>
+        private static void SkipToEndTag(XmlReader xmlReader)
+        {
+            xmlReader.ReadSubtree().Close();
         }
 
 		private string ReadInnerXml(XmlReader xmlReader)
