@@ -220,17 +220,17 @@ namespace CALBETO.Visual.Components.CPI.Xml
 				case "xs:dateTime":
 				case "xs:date":
 				case "xs:time":
-					value = CALBETO.Visual.Components.CPI.Xml.CpiXmlConvert.ToDateTime(strValue);
+					value = CpiXmlConvert.ToDateTime(strValue);
 					break;
 
 				case "xs:double":
-					double? valueDouble = CALBETO.Visual.Components.CPI.Xml.CpiXmlConvert.ToDouble(strValue);
+					double? valueDouble = CpiXmlConvert.ToDouble(strValue);
 					if (valueDouble != null)
 					{
 						// Exponent notation such as "1.5e-9" is rounded to 6 digits (the non-mm
 						// count), so that value becomes 0.
 						if (strValue.ToLower().Contains("e"))
-							valueDouble = Math.Round((double)valueDouble, (int)CpiXmlConvert.GetFractionalDigitsCount(null));
+							valueDouble = Math.Round((double)valueDouble, CpiXmlConvert.GetFractionalDigitsCount(null));
 					}
 					value = valueDouble;
 					break;
@@ -238,17 +238,17 @@ namespace CALBETO.Visual.Components.CPI.Xml
 				case "xs:long":
 					// "xs:long" is read as a 32-bit int; values outside the int range fail to
 					// parse and fall back to a string.
-					value = CALBETO.Visual.Components.CPI.Xml.CpiXmlConvert.ToInt32(strValue);
+					value = CpiXmlConvert.ToInt32(strValue);
 					break;
 
 				case "xs:boolean":
-					value = CALBETO.Visual.Components.CPI.Xml.CpiXmlConvert.ToBoolean(strValue);
+					value = CpiXmlConvert.ToBoolean(strValue);
 					break;
 
 				case "coords3D":
 					{
 						string rValue;
-						if (CALBETO.Visual.Components.CPI.Xml.CpiXmlConvert.TryParseCoords3D(strValue, CultureInfo.InvariantCulture.NumberFormat, CultureInfo.InvariantCulture.NumberFormat, out rValue))
+						if (CpiXmlConvert.TryParseCoords3D(strValue, CultureInfo.InvariantCulture.NumberFormat, CultureInfo.InvariantCulture.NumberFormat, out rValue))
 						{
 							value = rValue;
 						}

@@ -1028,7 +1028,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
             }
             // ReadString consumes the text content, so the element value becomes the working space
             // data.
-            properties.Value = (string)xmlReader.ReadString();
+            properties.Value = xmlReader.ReadString();
 
             return CreateWorkingSpace(properties);
         }
@@ -1915,7 +1915,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 			{
 				properties.Type = "0";
 			}
-            string setElements = (string)xmlReader.ReadString();
+            string setElements = xmlReader.ReadString();
             switch (properties.Type)
             {
                     // static set

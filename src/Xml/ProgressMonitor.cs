@@ -51,7 +51,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 				return;
 
 			// Example: file 2 of 4 at 50% gives (1 + 0.5) / 4 = 0.375.
-			double progressValue = ((double)(Progress.CurrentFileCount - 1) + Progress.ProgressOfCurrentFile) / (double)Progress.TotalFileCount;
+			double progressValue = (Progress.CurrentFileCount - 1 + Progress.ProgressOfCurrentFile) / Progress.TotalFileCount;
 			// Progress only moves forward, except for a zero value, which is always passed on. The
 			// lock keeps a timer tick and StopMonitoring from interleaving check and set.
 			lock (_progressLock)

@@ -52,9 +52,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
         /// <param name="attrName">Name of the attribute.</param>
         public static bool? GetAttributeAsBoolean(this XmlReader xmlReader, string attrName)
         {
-            // Kept as a local so the raw string can be inspected before conversion.
-            string value = xmlReader.GetAttribute(attrName);
-            return CpiXmlConvert.ToBoolean(value);
+            return CpiXmlConvert.ToBoolean(xmlReader.GetAttribute(attrName));
         }
 
         /// <summary>
