@@ -235,7 +235,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 
             myXmlWriter.WriteStartElement("content");
 
-            myXmlWriter.WriteAttributeString("version", "1.2");
+            myXmlWriter.WriteAttributeString("version", Core.VERSION_CONTENT);
 
             // The content header repeats the same CanWrite checks as the section bodies below.
             // This keeps the listed section names in step with what is actually written; change
@@ -423,7 +423,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
             WriteContextAttributes(cpiobjects.Context, myXmlWriter);
 
             myXmlWriter.WriteStartElement("content");
-            myXmlWriter.WriteAttributeString("version", "1.2");
+            myXmlWriter.WriteAttributeString("version", Core.VERSION_CONTENT);
             // The basic stream ignores the filter. Its section is listed when not empty and is
             // always written, even when empty.
             if (!cpiobjects.BsSection.IsEmpty())
@@ -1096,7 +1096,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
             }
             
             myXmlWriter.WriteStartElement("IDMapping");
-            myXmlWriter.WriteAttributeString("version", "1.4");
+            myXmlWriter.WriteAttributeString("version", Core.VERSION_IDMAPPING);
             // Each entry maps the short key k back to the original ID v. Readers use this table to
             // restore the original IDs.
             foreach (KeyValuePair<string, string> idkv in _localID)
@@ -1115,7 +1115,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
         {
             myXmlWriter.WriteStartElement("activitySection");
             
-            myXmlWriter.WriteAttributeString("version", "1.4");
+            myXmlWriter.WriteAttributeString("version", Core.VERSION_ACTIVITYSECTION);
 
             foreach (var schedule in section.Schedules)
             {
@@ -1232,7 +1232,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
         private void WriteSection(ICpiContext context, ICpiBsSection section, XmlTextWriter myXmlWriter)
         {
             myXmlWriter.WriteStartElement("bsSection");
-            myXmlWriter.WriteAttributeString("version", "1.4");
+            myXmlWriter.WriteAttributeString("version", Core.VERSION_BSSECTION);
 
             myXmlWriter.WriteStartElement("bsTypes");
             foreach (var bsType in section.BsTypes)
@@ -1320,7 +1320,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
         private void WriteSection(ICpiWorkingSpaceSection section, XmlTextWriter myXmlWriter)
         {
             myXmlWriter.WriteStartElement("workingSpaceSection");
-            myXmlWriter.WriteAttributeString("version", "1.4");
+            myXmlWriter.WriteAttributeString("version", Core.VERSION_WORKINGSPACESECTION);
 
             foreach(var workingSpace in section.WorkingSpaces)
             {
@@ -1360,7 +1360,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
         private void WriteSection (ICpiClashSection section, XmlTextWriter myXmlWriter)
         {
             myXmlWriter.WriteStartElement("clashSection");
-            myXmlWriter.WriteAttributeString("version", "1.4");
+            myXmlWriter.WriteAttributeString("version", Core.VERSION_CLASHSECTION);
 
         WriteSection(section.MaterialSection, myXmlWriter);
 
@@ -1594,7 +1594,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
         private void WriteSection(ICpiCurrencySection section, XmlTextWriter myXmlWriter)
         {
             myXmlWriter.WriteStartElement("currencySection");
-            myXmlWriter.WriteAttributeString("version", "1.3");
+            myXmlWriter.WriteAttributeString("version", Core.VERSION_CURRENCYSECTION);
 
             if (section.BaseCurrency != null)
             {
@@ -1645,7 +1645,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
         private void WriteSection(ICpiContext context, ICpiFitSection section, XmlTextWriter myXmlWriter)
         {
             myXmlWriter.WriteStartElement("fitSection");
-            myXmlWriter.WriteAttributeString("version", "1.4");
+            myXmlWriter.WriteAttributeString("version", Core.VERSION_FITSECTION);
 
             if (section.Item != null)
             {
@@ -1827,7 +1827,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
                 return;
             }
             myXmlWriter.WriteStartElement("materialSection");
-            myXmlWriter.WriteAttributeString("version", "1.4");
+            myXmlWriter.WriteAttributeString("version", Core.VERSION_MATERIALSECTION);
 
             foreach (var material in section.MaterialSet.Values)
             {
@@ -1894,7 +1894,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
             }
 
             myXmlWriter.WriteAttributeString("unit", metricUnit);
-            myXmlWriter.WriteAttributeString("version", "1.4");
+            myXmlWriter.WriteAttributeString("version", Core.VERSION_OBJECTSECTION);
 
             var xsection = section as CpiObjectSection;
             if (xsection != null)
@@ -2498,7 +2498,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
             }
 
             myXmlWriter.WriteStartElement("performanceFactorSection");
-            myXmlWriter.WriteAttributeString("version", "1.4");
+            myXmlWriter.WriteAttributeString("version", Core.VERSION_PERFFACTORSECTION);
 
             var _perfGroup = from it in perfFactorSection.PerfFactorGroups
                              select it;
@@ -2652,7 +2652,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
             }
 
             myXmlWriter.WriteStartElement("propertySection");
-            myXmlWriter.WriteAttributeString("version", "1.3");
+            myXmlWriter.WriteAttributeString("version", Core.VERSION_PROPERTYSECTION);
 
             var propertyList = section.PropertiesToSortedList;
             foreach (var property in propertyList)
@@ -2741,7 +2741,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
             if (section.IsEmpty()) return;
 
             myXmlWriter.WriteStartElement("setSection");
-            myXmlWriter.WriteAttributeString("version", "1.4");
+            myXmlWriter.WriteAttributeString("version", Core.VERSION_SETSECTION);
 
             var ids = (from element in section.SetList
                       orderby element.ID
@@ -2810,7 +2810,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
             }
 
             myXmlWriter.WriteStartElement("sim4DSection");
-            myXmlWriter.WriteAttributeString("version", "1.4");
+            myXmlWriter.WriteAttributeString("version", Core.VERSION_SIM4DSECTION);
 
             foreach (var act2Qto in sim4DSection.Act2Qtoes)
             {
@@ -2910,7 +2910,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
         private void WriteSection(ICpiTopologySection section, XmlTextWriter myXmlWriter)
         {
             myXmlWriter.WriteStartElement("topologySection");
-            myXmlWriter.WriteAttributeString("version", "1.3");
+            myXmlWriter.WriteAttributeString("version", Core.VERSION_TOPOLOGYSECTION);
 
             // contactlist
             foreach (IContactList cList in section.ListOfContactLists)
@@ -2918,13 +2918,13 @@ namespace CALBETO.Visual.Components.CPI.Xml
                 myXmlWriter.WriteStartElement("contacts");
                 // 0.0001, metre units and symmetric lists are the defaults and are left out. The
                 // same defaults apply to the intersection lists below.
-                if (cList.Eps != 0.0001)
+                if (cList.Eps != DefaultContactList.EPS)
                 {
                     myXmlWriter.WriteAttribute("eps", cList.Eps, cList.Unit);
                 }
                 if (!string.IsNullOrEmpty(cList.Unit))
                 {
-                    if (cList.Unit != "m")
+                    if (cList.Unit != DefaultContactList.UINT)
                     {
                         myXmlWriter.WriteAttributeString("unit", cList.Unit);
                     }
@@ -2954,13 +2954,13 @@ namespace CALBETO.Visual.Components.CPI.Xml
             foreach (IIntersectionList iList in section.ListOfIntersectionLists)
             {
                 myXmlWriter.WriteStartElement("intersections");
-                if (iList.Eps != 0.0001)
+                if (iList.Eps != DefaultIntersectionList.EPS)
                 {
                     myXmlWriter.WriteAttribute("eps", iList.Eps, iList.Unit);
                 }
                 if (!string.IsNullOrEmpty(iList.Unit))
                 {
-                    if (iList.Unit != "m")
+                    if (iList.Unit != DefaultIntersectionList.UINT)
                     {
                         myXmlWriter.WriteAttributeString("unit", iList.Unit);
                     }
@@ -3060,7 +3060,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
         private void WriteSection(ICpiContext context, ICpiUnitSection section, XmlTextWriter myXmlWriter)
         {
             myXmlWriter.WriteStartElement("unitSection");
-            myXmlWriter.WriteAttributeString("version", "1.4");
+            myXmlWriter.WriteAttributeString("version", Core.VERSION_UNITSECTION);
 
             // The default length unit is written whenever it is set. Time and weight are written
             // only when they differ from their defaults.
@@ -3139,7 +3139,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
         private void WriteSection(ICpiContext context, ICpiVisualisationSection section, XmlTextWriter myXmlWriter)
         {
             myXmlWriter.WriteStartElement("visualisationSection");
-            myXmlWriter.WriteAttributeString("version", "1.4");
+            myXmlWriter.WriteAttributeString("version", Core.VERSION_VISUALISATIONSECTION);
 
             if (section.ViewContainers.Count() > 0)
             {
@@ -3548,7 +3548,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
 
             // section open
             myXmlWriter.WriteStartElement("wbsSection");
-            myXmlWriter.WriteAttributeString("version", "1.4");
+            myXmlWriter.WriteAttributeString("version", Core.VERSION_WBSSECTION);
 
             foreach (var wbs in wbsSection.Wbses)
             {
@@ -3660,7 +3660,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
                 myXmlWriter.WriteAttributeString("changed", CpiXmlConvert.ToString(DateTime.UtcNow));
             }
 
-            myXmlWriter.WriteAttributeString("cpiversion", "1.4");
+            myXmlWriter.WriteAttributeString("cpiversion", Core.VERSION_OBJECTS);
         }
 
         private void WritePair(string pairName, IObjPair p, XmlTextWriter myXmlWriter)
@@ -3690,7 +3690,7 @@ namespace CALBETO.Visual.Components.CPI.Xml
             if (loggingSection != null)
             {
                 myXmlWriter.WriteStartElement("loggingSection");
-                myXmlWriter.WriteAttributeString("version", "1.4");
+                myXmlWriter.WriteAttributeString("version", Core.VERSION_LOGGINGSECTION);
 
                 // Write set section
                 if (loggingSection.SetSection != null)
